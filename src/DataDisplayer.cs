@@ -1,0 +1,58 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using System;
+
+public class DataDisplayer : MonoBehaviour {
+
+	[System.Serializable]
+	private class Element {
+
+		[SerializeField]
+		private SaveManager.DataSet _data;
+		public SaveManager.DataSet Data {
+			get {
+				return _data;
+			}
+		}
+
+		[SerializeField]
+		private Text _text;
+		public Text Text {
+			get {
+				return _text;
+			}
+		}
+
+	}
+
+	[SerializeField]
+	private Element[] _elements;
+
+	void Start() {
+		SaveManager.Instance.OnDataChange += Refresh;
+		Refresh();
+	}
+
+	private void Refresh() {
+		string niceband = "0";
+		int raw = SaveManager.Instance.GetData(SaveManager.DataSet.Gold);
+		
+		if (raw > 0) {
+			niceband = SaveManager.Instance.GetData(SaveManager.DataSet.Gold).ToString("#,###");
+		}
+
+		for (int i = 0; i < _elements.Length; i ++) {
+			Element element = _elements[i];
+			if (element == null) {
+				continue;
+			}
+
+			if (!element.Text) {
+				continue;
+			}
+
+			element.Text.text = niceband;
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class DebugMenuDragger : MonoBehaviour
+{
+    void Start()
+    {
+    
+    }
+
+    void Update()
+    {
+    
+    }
+}

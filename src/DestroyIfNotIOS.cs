@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroyIfNotIOS : MonoBehaviour
+{
+    void Start()
+    {
+        Destroy(gameObject);
+    }
+}
