@@ -63,7 +63,6 @@ public class DebugMenu : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDra
             Destroy(gameObject);
             return;
         }
-        _instance = this;
         Options = new DebugOptions();
         Options.UnitControl = _setup.EnableUnitControlling;
         Options.AreaMode = _setup.UseAreaMode;
@@ -73,6 +72,7 @@ public class DebugMenu : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDra
         Options.TargetFrequency = _setup.LookTargetFrequency;
         Options.TargetKill = _setup.OnlyTargetWhenKilled;
         Options.Framerate = _setup.FrameRate;
+        _instance = this;
 
         if (_unitControlling)
         {

@@ -112,19 +112,19 @@ public class GameSetup : ScriptableObject
     public int RentBattles { get { return _rentBattles; } }
 
     #region DebuggableVariables
-    public bool EnableUnitControlling { get { return _enableUnitControlling; } }
+    public bool EnableUnitControlling { get { return DebugMenu.Instance ? DebugMenu.Options.UnitControl : _enableUnitControlling; } }
     public bool AlwaysShowAds { get { return _alwaysShowAds; } }
-    public bool UseAreaMode { get { return _useAreaMode; } }
-    public int CloneAmount { get { return _cloneAmount; } }
-    public bool DisableShadows { get { return _disableShadows; } }
-    public bool DisableAnimators { get { return _disableAnimators; } }
-    public float LookTargetFrequency { get { return _lookTargetFrequency; } }
+    public bool UseAreaMode { get { return DebugMenu.Instance ? DebugMenu.Options.AreaMode : _useAreaMode; } }
+    public int CloneAmount { get { return DebugMenu.Instance ? DebugMenu.Options.CloneAmount : _cloneAmount; } }
+    public bool DisableShadows { get { return DebugMenu.Instance ? DebugMenu.Options.Shadows : _disableShadows; } }
+    public bool DisableAnimators { get { return DebugMenu.Instance ? DebugMenu.Options.Animators : _disableAnimators; } }
+    public float LookTargetFrequency { get { return DebugMenu.Instance ? DebugMenu.Options.TargetFrequency : _lookTargetFrequency; } }
     
     public LayerMask PickableLayer { get { return _pickableLayer; } }
 
-    public bool OnlyTargetWhenKilled { get { return _onlyTargetWhenKilled; } }
+    public bool OnlyTargetWhenKilled { get { return DebugMenu.Instance ? DebugMenu.Options.TargetKill : _onlyTargetWhenKilled; } }
 
-    public int FrameRate { get { return _frameRate; } }
+    public int FrameRate { get { return DebugMenu.Instance ? DebugMenu.Options.Framerate : _frameRate; } }
     
     public bool EnableIngameDebugMenu { get { return _enableIngameDebugMenu; } }
 #endregion

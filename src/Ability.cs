@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Ability : ScriptableObject
+{
+	private Character _character;
+
+	public void Setup(Character character)
+	{
+		_character = character;
+	}
+}
