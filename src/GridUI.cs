@@ -162,6 +162,11 @@ public class GridUI : MonoBehaviour
     }
 
 
+    void OnDestroy()
+    {
+        SaveManager.Instance.OnDataChange -= RefreshUnitsList;
+    }
+
     void RefreshUnitsList()
     {
         RefreshUnitListByCategory(0);

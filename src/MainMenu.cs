@@ -188,9 +188,9 @@ public class MainMenu: MonoBehaviour
 			}
 			else if (nextMatch.MenuMode == GameDatabase.MatchSetup.menuMode.RematchCustom)
 			{
-				GameDatabase.Match.Scene = nextMatch.Scene;
 				CustomPanelMode ();
 				GridUI.Instance.SetupCustom (false);
+				GameDatabase.Match.Scene = nextMatch.Scene;
 			}
 			else if (nextMatch.MenuMode == GameDatabase.MatchSetup.menuMode.RematchLevel)
 			{

@@ -192,9 +192,9 @@ public class Shop : MonoBehaviour, IStoreListener
         if (grid.Upgrade != GridSlot.upgrade.None)
         {
             var upgradeShopButton = Instantiate(_upgradeTemplate, _upgradeTemplateParent);
+            upgradeShopButton.gameObject.SetActive(true);
             upgradeShopButton.Setup(id, grid, 0);
             upgradeShopButton.transform.localScale = Vector3.one;
-            upgradeShopButton.gameObject.SetActive(true);
         }
     }
 
