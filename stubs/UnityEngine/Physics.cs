@@ -151,15 +151,6 @@ namespace UnityEngine
                 if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && !(c.isTrigger && q == QueryTriggerInteraction.Ignore)) yield return c;
         }
 
-        static readonly HashSet<(int, int)> _ignored = new HashSet<(int, int)>();
-
-        // The project's layer collision matrix, set by the host.
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (ignore) { _ignored.Add((layer1, layer2)); _ignored.Add((layer2, layer1)); }
-            else { _ignored.Remove((layer1, layer2)); _ignored.Remove((layer2, layer1)); }
-        }
-
         internal static void Step()
         {
             List<Collider> all = new List<Collider>();
@@ -169,7 +160,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < all.Count; j++)
                 {
                     Collider a = all[i], b = all[j];
-                    if (!(a.isTrigger || b.isTrigger) || _ignored.Contains((a.gameObject.layer, b.gameObject.layer)) || Related(a.transform, b.transform) || !a.bounds.Intersects(b.bounds)) continue;
+                    if (!(a.isTrigger || b.isTrigger) || Related(a.transform, b.transform) || !a.bounds.Intersects(b.bounds)) continue;
                     if (a.GetInstanceID() > b.GetInstanceID()) (a, b) = (b, a);
                     now[(a.GetInstanceID(), b.GetInstanceID())] = (a, b);
                 }
@@ -182,7 +173,7 @@ namespace UnityEngine
             foreach (var (a, b) in entered) Send("OnTriggerEnter", a, b);
         }
 
-        internal static void Reset() { _pairs.Clear(); _ignored.Clear(); }
+        internal static void Reset() { _pairs.Clear(); }
 
         static void Send(string message, Collider a, Collider b)
         {
