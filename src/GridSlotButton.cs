@@ -32,6 +32,13 @@ public class GridSlotButton : MonoBehaviour
 
         GridUI.Instance.PlayerFormation.Slots[Index] = null;
     }
+    public void ClearEnemy()
+    {
+        _unit = null;
+        _icon.sprite = GridUI.Instance.EmptySlot;
+
+        GridUI.Instance.EnemyFormation.Slots[Index] = null;
+    }
 
     public void Refresh()
     {

@@ -489,7 +489,7 @@ public class GridUI : MonoBehaviour
     {
         for (int i = 0; i < GridIconsA.Length; i++)
         {
-            GridIconsA[i].Clear();
+            GridIconsA[i].ClearPlayer();
         }
 
         Instance.Refresh();
@@ -498,7 +498,7 @@ public class GridUI : MonoBehaviour
     {
         for (int i = 0; i < GridIconsB.Length; i++)
         {
-            GridIconsB[i].Clear();
+            GridIconsB[i].ClearEnemy();
         }
 
         Instance.Refresh();

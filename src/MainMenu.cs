@@ -194,7 +194,15 @@ public class MainMenu: MonoBehaviour
 			}
 			else if (nextMatch.MenuMode == GameDatabase.MatchSetup.menuMode.RematchLevel)
 			{
+				// Pressing the level clears the grids, so the kept army is placed back after it.
+				GridSlot[] army = (GridSlot[])GridUI.Instance.PlayerFormation.Slots.Clone ();
 				_levelButtons [nextMatch.Level].Press ();
+				for (int i = 0; i < army.Length; i++)
+				{
+					GridUI.Instance.PlayerFormation.Slots [i] = army [i];
+					GridUI.Instance.GridIcons [i].Set (army [i]);
+				}
+				GridUI.Instance.Refresh ();
 				GridFormationLevelMode ();
 			}
 		}

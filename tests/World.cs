@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -20,6 +21,7 @@ public abstract class World : IDisposable
     protected void Start()
     {
         Application.persistentDataPath = _save;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         foreach (Type t in typeof(MainMenu).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters && !t.Name.Contains('<')))
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
