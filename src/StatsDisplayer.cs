@@ -121,7 +121,7 @@ public class StatsDisplayer : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 			// _rate is.
 			_range.text = rangeText+unit.range;
 			// A margin of 0 shows 100%. A margin of 0.02 shows 80%.
-			_accuracy.text = accuracyText+((0.1f - unit.accuracyMarginError) * 1000f)+"%";
+			_accuracy.text = accuracyText+((0.1f - unit.accuracyMarginError) * 1000f).ToString("G7")+"%";
 
 			if(_knockback){
 				// Knockback, area damage and life steal hide their whole parent row when the value
@@ -150,7 +150,7 @@ public class StatsDisplayer : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 			if(unit.LifeSteal > 0f)
 			{
 				// A fraction such as 0.25 shows as "25%", with no name prefix.
-				_lifeSteal.text = (unit.LifeSteal * 100.0f).ToString()+"%";
+				_lifeSteal.text = (unit.LifeSteal * 100.0f).ToString("G7")+"%";
 				_lifeSteal.transform.parent.gameObject.SetActive(true);
 			}
 			else

@@ -22,6 +22,7 @@ public abstract class World : IDisposable
     {
         Application.persistentDataPath = _save;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        UnityEngine.Random.InitState(1);
         foreach (Type t in typeof(MainMenu).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters && !t.Name.Contains('<')))
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
