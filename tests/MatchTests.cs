@@ -234,17 +234,13 @@ public class MatchTests : World
     [Fact]
     public void MatchPay_NewLevelReplayLossAndCustom()
     {
-        StringWriter console = new StringWriter();
-        TextWriter stdout = Console.Out;
         Do("click FlagsClose", "click Level1");
         Place("Unit:Archer", "Slot1", "Slot2", "Slot3", "Slot4", "Slot5");
         Fight();
         Assert.Equal(1, Data.Level);
         Assert.Equal(100, Data.Gold);
         Assert.Equal("100", Text("WinPanelGold"));
-        Console.SetOut(console);
-        try { Do("click LevelsMenu", "wait 0.2", "click Achievements"); } finally { Console.SetOut(stdout); }
-        Assert.Contains("achievement_level_1: 100%", console.ToString());
+        Assert.Contains("achievement_level_1: 100%", Log("click LevelsMenu", "wait 0.2", "click Achievements"));
         Data.Level = 2;
         Data.Upgrades[0] = 3;
         Do("click Level2");

@@ -16,15 +16,6 @@ public class ShopTests : World
     static bool Interactable(string name) => Object(name).GetComponent<CanvasGroup>().interactable;
     static string Clip(string name) => Object(name).GetComponent<AudioSource>().clip?.name;
 
-    // Runs the commands and returns what the game logged meanwhile.
-    string Log(params string[] commands)
-    {
-        TextWriter console = Console.Out, log = new StringWriter();
-        Console.SetOut(log);
-        try { Do(commands); } finally { Console.SetOut(console); }
-        return log.ToString();
-    }
-
     string[] Saved => SaveFile.Split(Environment.NewLine);
     void Shop(int gold) { Data.Gold = gold; Do("click FlagsClose", "click OpenShop"); }
 

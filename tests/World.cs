@@ -36,6 +36,15 @@ public abstract class World : IDisposable
         return Output.ToString();
     }
 
+    // Runs the commands and returns what the game logged meanwhile.
+    protected string Log(params string[] commands)
+    {
+        TextWriter console = Console.Out, log = new StringWriter();
+        Console.SetOut(log);
+        try { Do(commands); } finally { Console.SetOut(console); }
+        return log.ToString();
+    }
+
     protected static GameObject Object(string name) { return Engine.Objects.LastOrDefault(g => g.name == name && g.activeInHierarchy); }
     protected static string Text(string name) { return Object(name).GetComponent<Text>().text; }
     protected static SaveManager.SaveData Data { get { return SaveManager.Instance.Data; } }
