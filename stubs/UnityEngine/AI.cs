@@ -11,8 +11,6 @@ namespace UnityEngine.AI
         bool _hasDestination;
         Vector3 _destination;
 
-        public Vector3 destination { get { return _destination; } set { SetDestination(value); } }
-
         public bool SetDestination(Vector3 target) { _destination = target; _hasDestination = true; return true; }
         public void Stop() { isStopped = true; }
         public void Resume() { isStopped = false; }

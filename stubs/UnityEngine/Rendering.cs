@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public Texture2D(int width, int height) { this.width = width; this.height = height; _pixels = new Color[width * height]; }
 
-        public Color GetPixel(int x, int y) { return _pixels[y * width + x]; }
-        public void SetPixel(int x, int y, Color color) { _pixels[y * width + x] = color; }
         public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -52,10 +50,8 @@ namespace UnityEngine
         public Material(Material source) { shader = source.shader; _textures = new Dictionary<string, Texture>(source._textures); _colors = new Dictionary<string, Color>(source._colors); }
 
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture GetTexture(string name) { return _textures.GetValueOrDefault(name); }
         public void SetTexture(string name, Texture value) { _textures[name] = value; }
-        public Color GetColor(string name) { return _colors.GetValueOrDefault(name); }
         public void SetColor(string name, Color value) { _colors[name] = value; }
     }
 
@@ -126,8 +122,6 @@ namespace UnityEngine
         public float GetFloat(int id) { return Get(id); }
         public void SetInteger(string name, int value) { Set(StringToHash(name), value); }
         public void SetInteger(int id, int value) { Set(id, value); }
-        public int GetInteger(string name) { return (int)Get(StringToHash(name)); }
-        public int GetInteger(int id) { return (int)Get(id); }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
     }
 
@@ -136,7 +130,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
     }
