@@ -80,13 +80,16 @@ public static class Assets
                 Stat("Knockback", "How far hits push enemies back."), Stat("Area Damage", "Harm done around the hit."),
                 Stat("Life Steal", "Part of the harm done that heals the unit.") });
 
+        AudioMixer mixer = new AudioMixer(); // a fresh mixer: both groups at 0 dB
+        mixer.SetFloat("Music", 0);
+        mixer.SetFloat("SFX", 0);
         string flag = Environment.GetEnvironmentVariable("DEBUG_MENU");
         bool debugMenu = flag == "1" || Array.IndexOf(Environment.GetCommandLineArgs(), "--debug-menu") >= 0;
         Set(Setup, "_allyTag", "Ally", "_enemyTag", "Enemy", "_allyTargetLayer", (LayerMask)(1 << 9),
             "_enemyTargetLayer", (LayerMask)(1 << 8), "_allyUnitLayer", Layer(8), "_enemyUnitLayer", Layer(9),
             "_allyDamageLayer", Layer(10), "_enemyDamageLayer", Layer(12), "_pickableLayer", (LayerMask)((1 << 8) | (1 << 9)),
             "_rentCostPercent", 25.0, "_rentBattles", 3, "_pooling", true, "_lookTargetFrequency", 0.5f, "_frameRate", 30,
-            "_enableIngameDebugMenu", debugMenu, "_mixer", new AudioMixer(), "_adsTimeLimit", 60f,
+            "_enableIngameDebugMenu", debugMenu, "_mixer", mixer, "_adsTimeLimit", 60f,
             "_loseMatchGoldReward", 50, "_winReplayLevelReward", 100, "_database", Database);
 
         DebugMenu = DebugMenuPrefab();

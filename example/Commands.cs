@@ -7,8 +7,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 // Typed commands played as a player's input. NAME is an active object's name ("(Clone)" ignored,
-// the newest wins), NAME:LABEL the newest one with a child or sibling Text reading LABEL, NAME#N
-// the N-th one in creation order. One frame runs after each command but wait.
+// the newest wins), NAME:LABEL the newest one with a child, sibling or parent's sibling Text
+// reading LABEL, NAME#N the N-th one in creation order. One frame runs after each command but wait.
 public static class Commands
 {
     public static void Run(string line, TextWriter output)
@@ -70,6 +70,10 @@ public static class Commands
                 if (!num || w.Length < 3) return "usage: axis NAME VALUE";
                 Input.SetAxis(name, v);
                 return null;
+            case "button":
+                if (w.Length < 3 || (arg != "on" && arg != "off")) return "usage: button NAME on|off";
+                Input.SetButton(name, arg == "on");
+                return null;
             case "mouse":
                 float x, y;
                 if (w.Length != 3 || !float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) || !num) return "usage: mouse X Y";
@@ -109,7 +113,7 @@ public static class Commands
 
     static bool Labelled(GameObject go, string label)
     {
-        foreach (Transform near in new[] { go.transform, go.transform.parent })
+        foreach (Transform near in new[] { go.transform, go.transform.parent, go.transform.parent?.parent })
             if (near != null)
                 foreach (Transform child in near)
                 {

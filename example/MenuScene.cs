@@ -11,10 +11,10 @@
 //   CustomCatEpic, CustomUnit:UNITNAME; SceneDesert, SceneIsland, SceneRiver, SceneSnow, SceneWoods,
 //   SceneRandom, StartCustomBattle, Clear, ClearA, ClearB, ZoomA0..4, ZoomB0..4, CustomBack.
 //   Texts TeamACost, TeamBCost, CustomScene.
-// ShopPanel: Buy:UNITNAME, BuyEpic:UNITNAME, EpicCard:UNITNAME (rent options), BuyUpgrade:UNITNAME,
+// ShopPanel: Buy:UNITNAME, BuyEpic:UNITNAME (rent options), BuyUpgrade:UNITNAME,
 //   BuySpecial:SPECIALNAME, GoldPack#N, NoAds, ShowAd, RestorePurchases, AdsWatch (AdsButton), ShopBack.
 //   Unit cards (UnitCard, EpicCard, Unit, CustomUnit) take pointer down/up/exit; StatHelp:UNITNAME
-//   (pointer down, wait 0.5: StatInfo; a quick pointer click taps its card's button).
+//   (pointer down, wait 0.5: StatInfo; a quick pointer click taps the button above it).
 // RentPanel popup: RentBuyGold, RentGold, RentBuyIAP, RentClose. Message popup: MessageOk.
 // SettingsPanel: sliders Music, Sfx; Resolution0..Resolution2; SettingsBack.
 // Always shown: Gold, FPS.
@@ -174,9 +174,10 @@ public static class MenuScene
         // Settings: a popup panel.
         Transform st = settings.transform;
         settings.gameObject.AddComponent<PopupControl>();
-        Slider music = Build.Slider("Music", st, save.SetMusic), sfx = Build.Slider("Sfx", st, save.SetSfx);
+        // Where a fresh mixer stands: sliders at 1, texts 100.
+        Slider music = Build.Slider("Music", st, save.SetMusic, 0, 1, 1), sfx = Build.Slider("Sfx", st, save.SetSfx, 0, 1, 1);
         Build.Text("MusicSliderText", music.transform).gameObject.AddComponent<SliderText>();
-        Text musicText = Build.Text("MusicValue", st), sfxText = Build.Text("SfxValue", st);
+        Text musicText = Build.Text("MusicValue", st, "100"), sfxText = Build.Text("SfxValue", st, "100");
         for (int k = 0; k < 3; k++)
         {
             int mode = k;
@@ -315,14 +316,15 @@ public static class MenuScene
 
     static ShopButton UnitCard(string name, Transform list, bool epic)
     {
-        GameObject card = epic ? Build.Button(name, list).gameObject : Build.UI(name, list);
+        // An epic card's buy button leads to the rent panel and holds the stat help, whose tap it takes.
+        GameObject card = Build.UI(name, list);
         ShopButton shop = card.AddComponent<ShopButton>();
-        Build.Set(shop, "_stats", Card(card));
+        Button buy = Build.Button(epic ? "BuyEpic" : "Buy", card.transform, epic ? (UnityAction)shop.Options : shop.Buy);
+        Build.Set(shop, "_stats", Card(card, epic ? buy.transform : card.transform));
         Build.Set(shop, "_name", card.transform.Find("Name").GetComponent<Text>());
         Build.Set(shop, "_icon", card.transform.Find("Icon").GetComponent<Image>());
         Build.Set(shop, "_price", Build.Text("Price", card.transform));
-        Build.Set(shop, "_buyButton", Build.Button(epic ? "BuyEpic" : "Buy", card.transform, shop.Buy));
-        if (epic) card.GetComponent<Button>().onClick.AddListener(shop.Options);
+        Build.Set(shop, "_buyButton", buy);
         return shop;
     }
 
@@ -345,8 +347,8 @@ public static class MenuScene
     }
 
     // A unit's stats card: every row (the three optional ones inside rows that hide), the hold
-    // overlay, and a StatHelp for the first stat.
-    static StatsDisplayer Card(GameObject card)
+    // overlay, and a StatHelp for the first stat (under help when given).
+    static StatsDisplayer Card(GameObject card, Transform help = null)
     {
         Transform t = card.transform;
         StatsDisplayer stats = card.AddComponent<StatsDisplayer>();
@@ -357,7 +359,7 @@ public static class MenuScene
             Build.Set(stats, "_" + row.ToLower(), Build.Text(row, t));
         foreach (string row in new[] { "Knockback", "AreaDamage", "LifeSteal" })
             Build.Set(stats, "_" + char.ToLower(row[0]) + row.Substring(1), Build.Text(row, Build.UI(row + "Row", t).transform));
-        Build.Set(Build.UI("StatHelp", t).AddComponent<StatHelp>(), "_stat", 0);
+        Build.Set(Build.UI("StatHelp", help ?? t).AddComponent<StatHelp>(), "_stat", 0);
         return stats;
     }
 

@@ -795,7 +795,7 @@ public class Character : MonoBehaviour
     {
         if(Dead) { return; }
 
-        if(_fpsCamera)
+        if(_fpsCamera && _fpsCamera.IsChildOf(transform))
         {
             _fpsCamera.SetParent(null);
             Manager.Instance.ExitFpsMode();
@@ -946,7 +946,7 @@ public class Character : MonoBehaviour
             //Checks for characters in area if the option is enabled
             if(_area && Manager.Instance.GameSetup.UseAreaMode)
             {
-                areaEnemyList = Area.GetCharacters(!targetAi);
+                areaEnemyList = Area.GetCharacters(!targetAi,0);
                 //If there are not units in the area, check other areas neighbours
                 if(areaEnemyList.Count==0)
                 {

@@ -110,7 +110,7 @@ public class FieldArea : MonoBehaviour
         }
         else
         {
-            if(level >= _cachedLevels.Length)
+            if(level > _cachedLevels.Length)
             {
                 return characters;
             }

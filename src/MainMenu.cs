@@ -190,7 +190,7 @@ public class MainMenu: MonoBehaviour
 			{
 				CustomPanelMode ();
 				GridUI.Instance.SetupCustom (false);
-				GameDatabase.Match.Scene = nextMatch.Scene;
+				GridUI.Instance.SetSceneCustom (nextMatch.Scene);
 			}
 			else if (nextMatch.MenuMode == GameDatabase.MatchSetup.menuMode.RematchLevel)
 			{

@@ -41,7 +41,7 @@ public class Manager : MonoBehaviour
 	private bool _specialBUsed;
 
 	public GameSetup GameSetup { get { return _gameSetup; } }
-	public bool GameSet { get { return _gameSet; } }
+	public bool GameSet { get { return _gameSet || _paused; } }
 	public bool Paused { get { return _paused; } }
 	public List<Character> Allies { get { return _allies; } }
 	public List<Character> Enemies { get { return _enemies; } }
@@ -60,9 +60,13 @@ public class Manager : MonoBehaviour
 			_characters [i].ManageUpdate ();
 		}
 
-		for (int i = 0; i < _projectiles.Count; i++)
+		for (int i = _projectiles.Count - 1; i >= 0; i--)
 		{
-			if (_projectiles [i].gameObject.activeInHierarchy)
+			if (!_projectiles [i])
+			{
+				_projectiles.RemoveAt (i);
+			}
+			else if (_projectiles [i].gameObject.activeInHierarchy)
 			{
 				_projectiles [i].ManageUpdate ();
 			}
@@ -249,7 +253,7 @@ public class Manager : MonoBehaviour
 
 	public void RematchLevel ()
 	{
-		OpenMenu (GameDatabase.MatchSetup.menuMode.RematchLevel);
+		OpenMenu (GameDatabase.Match.Level < 0 ? GameDatabase.MatchSetup.menuMode.RematchCustom : GameDatabase.MatchSetup.menuMode.RematchLevel);
 	}
 
 	private void OpenMenu (GameDatabase.MatchSetup.menuMode mode)

@@ -73,7 +73,7 @@ public class Projectile : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Without pooling, nothing here despawns or destroys the object.
+	/// Without pooling, the object is destroyed instead.
 	/// </summary>
 	void Die(float time=0)
 	{
@@ -84,6 +84,8 @@ public class Projectile : MonoBehaviour
 			else
 				PathologicalGames.PoolManager.Pools[_pool].Despawn(_transform);
 		}
+		else
+			Destroy(gameObject,time);
 	}
 
 	public void Shoot(LayerMask layer, float damage, float lifetime,float knockback,Character owner=null)

@@ -52,10 +52,8 @@ public class Shooter : MonoBehaviour {
 			else
 			{
 				bullet_go=Manager.Instance.GetProjectile(Spawn(_projectile.gameObject,p.position,p.rotation));
-				// Setup runs only on the pooled path. Instantiated copies are not registered with
-				// Manager.AddProjectile.
-				bullet_go.Setup(_projectile.name);
 			}
+			bullet_go.Setup(_projectile.name);
 			
 
 			bullet_go.Shoot(_targetsLayer,_damage,_projectileLifeTime,_knockbackForce);

@@ -62,8 +62,8 @@ public class archer : MonoBehaviour
 		else
 		{
 			bullet=Manager.Instance.GetProjectile(Spawn(_projectile.gameObject,spawner.position,rotation));
-			bullet.Setup(_projectile.name);
 		}
+		bullet.Setup(_projectile.name);
 		bullet.Shoot(_targetsLayer,_character.damage,projectileLifeTime,knockBackForce,_character);
 	}
 

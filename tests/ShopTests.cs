@@ -35,7 +35,7 @@ public class ShopTests : World
         Assert.False(Shown(Card("UnitCard", "Cannon"), "Buy"));
         Assert.Equal("Cannon", Listed("UpgradeShopList").Last());
 
-        Do("click EpicCard:Dragon");
+        Do("click BuyEpic:Dragon");
         Assert.Equal(new[] { "Dragon", "500", "2,000", "$0.99" }, new[] { "RentName", "RentPrice", "RentGoldPrice", "RentIAPPrice" }.Select(Text));
         Do("click RentBuyGold");
         Assert.Equal(100, Data.Gold);
@@ -51,9 +51,9 @@ public class ShopTests : World
     {
         Shop(79);
         foreach (string[] c in new[] {
-            new[] { "click Buy:Vampire", "buy this unit." }, new[] { "click BuyEpic:Dragon", "buy this unit." },
+            new[] { "click Buy:Vampire", "buy this unit." },
             new[] { "click BuyUpgrade:Swordsman", "upgrade this unit." }, new[] { "click BuySpecial:Healing", "buy this Special." },
-            new[] { "click EpicCard:Dragon", "click RentBuyGold", "buy this unit." }, new[] { "click RentGold", "rent this unit." } })
+            new[] { "click BuyEpic:Dragon", "click RentBuyGold", "buy this unit." }, new[] { "click RentGold", "rent this unit." } })
         {
             Do("click MessageOk");
             Do(c.SkipLast(1).ToArray());
@@ -136,7 +136,7 @@ public class ShopTests : World
                 string.Join(" ", t.Cast<Transform>().Where(c => c.gameObject.activeSelf).Select(c => c.GetComponent<Text>()?.text).Where(s => s != null))));
         Assert.Equal("$0.99", Text("NoAdsPrice"));
 
-        string log = Log("click GoldPack#2", "click NoAds", "click EpicCard:Dragon", "click RentBuyIAP", "click RestorePurchases");
+        string log = Log("click GoldPack#2", "click NoAds", "click BuyEpic:Dragon", "click RentBuyIAP", "click RestorePurchases");
         Assert.Equal(3, log.Split("OnPurchaseFailed").Length - 1);
         Assert.Contains("RestorePurchases FAIL. Not supported on this platform", log);
         Assert.Equal(0, Data.Gold);
@@ -150,7 +150,7 @@ public class ShopTests : World
     {
         UnityEngine.Purchasing.UnityPurchasing.Paid = true;
         Shop(0);
-        Do("click GoldPack#2", "click NoAds", "click EpicCard:Dragon", "click RentBuyIAP");
+        Do("click GoldPack#2", "click NoAds", "click BuyEpic:Dragon", "click RentBuyIAP");
         Assert.Equal(2500, Data.Gold);
         Assert.True(Data.NoAds);
         Assert.Null(Object("NoAds"));
