@@ -25,6 +25,15 @@ public class BattleTests : World
 
     void Battle() { Do("click StartBattle", "wait 3", "click Play"); }
 
+    // A tap at the screen point where the main camera sees the unit's body centre.
+    static string Tap(Character unit)
+    {
+        Camera c = Camera.main;
+        Vector3 d = Quaternion.Inverse(c.transform.rotation) * (unit.BodyCenter - c.transform.position);
+        float h = MathF.Tan(c.fieldOfView * 0.5f * Mathf.Deg2Rad);
+        return "mouse " + (d.x / d.z / h * Screen.height / Screen.width + 1) / 2 * Screen.width + " " + (d.y / d.z / h + 1) / 2 * Screen.height;
+    }
+
     [Fact]
     public void Job9_BattleSpawnsUpgradedArmyWithFlagFightsAndPays()
     {
@@ -77,6 +86,10 @@ public class BattleTests : World
         Assert.True(unit.Controlled);
         Assert.Same(unit, M.ControlledUnit);
         Assert.Null(Object("ControlUnit"));
+        Do("button Fire1 on");
+        Assert.True(unit.Shooting);
+        Do("button Fire1 off");
+        Assert.False(unit.Shooting);
         Vector3 p = unit.transform.position;
         float yaw = unit.transform.eulerAngles.y;
         Do("axis Vertical 1", "axis Horizontal 1", "axis Vertical 0", "axis Horizontal 0");
@@ -87,15 +100,55 @@ public class BattleTests : World
         Assert.False(unit.Controlled);
         Assert.Equal(Manager.cameraMode.Fly, M.CameraMode);
         Assert.Null(Object("ControlUnit"));
-        Do("click ThirdMode", "mouse 864 392");
-        cam.GetComponentInParent<Character>().Damage(99, Vector3.zero, 0, 0, 0);
+        // A unit that carried the camera before lets go of it only when it carries it.
+        cam.position = c;
+        Character sword = M.Enemies.Where(e => e.name == "Swordsman(Clone)").OrderBy(e => e.Position.z).First();
+        Character archer = M.Allies.Where(a => a != unit).OrderByDescending(a => a.Position.z).First();
+        Do("click FlyMode", Tap(sword), "click ExitFpsMode", "click FlyMode");
+        cam.position = archer.BodyCenter - 6 * cam.forward; // the fly camera keeps the swordsman's heading
+        Do(Tap(archer));
+        Assert.Equal(archer.FpsCameraPosition, cam.parent);
+        sword.Damage(99, Vector3.zero, 0, 0, 0);
+        Assert.Equal(archer.FpsCameraPosition, cam.parent);
+        Assert.Equal(Manager.cameraMode.Fps, M.CameraMode);
+        archer.Damage(99, Vector3.zero, 0, 0, 0);
         Assert.Null(cam.parent);
         Assert.True(cam.GetComponent<FlyCamera>().enabled);
-        Do("toggle Pause on");
-        Assert.True(M.Paused);
+
+        // Paused: set, so the camera and units stand still; unpaused: the match goes on.
+        Do("axis Mouse X 1", "wait 0.2", "toggle Pause on", "axis Mouse X 0");
+        Assert.True(M.Paused && M.GameSet);
         Assert.Equal(0, Time.timeScale);
+        float turned = cam.eulerAngles.y;
+        Do("wait 1");
+        Assert.Equal(turned, cam.eulerAngles.y);
         Do("toggle Pause off");
         Assert.Equal(1, Time.timeScale);
+        Assert.False(M.GameSet);
+    }
+
+    [Fact]
+    public void Job9_WithoutPoolingArrowsAndShellsFlyHitAndAreDestroyed()
+    {
+        Build.Set(Assets.Setup, "_pooling", false);
+        Data.Specials[0] = true;
+        Army(1, "Archer", 1, 2, 3, 4, 5);
+        Do("click Special:Barrage");
+        Battle();
+        float enemies = M.Enemies.Sum(e => e.lives);
+        string log = Log("wait 1.5", "click PickSpecial1");
+        GameObject arrow = Object("Arrow(Clone)"), shell = Object("Shell(Clone)");
+        Vector3 a = arrow.transform.position, s = shell.transform.position;
+        log += Log("wait 0.1");
+        Assert.NotEqual(a, arrow.transform.position);
+        Assert.NotEqual(s, shell.transform.position);
+        log += Log("wait 5");
+        Assert.False(arrow || shell);
+        Assert.True(M.Enemies.Sum(e => e.lives) < enemies);
+        Assert.False(PoolManager.Pools.TryGetValue("Arrow", out SpawnPool pool));
+        log += Log("wait 60");
+        Assert.True(M.GameSet);
+        Assert.DoesNotContain("Exception", log);
     }
 
     [Fact]
@@ -144,6 +197,23 @@ public class BattleTests : World
         Assert.DoesNotContain(Engine.Objects, g => g.GetComponent<LostPolygon.SwiftShadows.SwiftShadow>() && g.transform.parent && g.transform.parent.name == "Archer(Clone)");
         Do("wait 1");
         Assert.All(M.Allies, a => Assert.NotNull(a.CurrentTarget));
+    }
+
+    [Fact]
+    public void Rules_AreaModeFindsTheFarCornerAndTheOwnCell_TheFightEnds()
+    {
+        DebugMenuOn();
+        Do("click FlagsClose", "toggle AreaMode on", "click PlayCustom", "toggle CustomUnit:Archer on", "click SlotA5",
+            "toggle CustomUnit:Swordsman on", "click SlotB5", "click StartCustomBattle", "wait 3");
+        Character archer = M.Allies[0], sword = M.Enemies[0];
+        archer.transform.position = new Vector3(-10, 0, -15); // corner cell 0,0
+        sword.transform.position = new Vector3(10, 0, 15); // far corner cell 2,3
+        Do("click Play", "wait 0.6");
+        Assert.Same(sword, archer.CurrentTarget);
+        Assert.Same(archer, sword.CurrentTarget);
+        for (int i = 0; i < 2000 && !M.GameSet; i++) Engine.Frame();
+        Assert.True(M.GameSet);
+        Assert.Equal("0", Text(M.Allies.Count > 0 ? "WinPanelGold" : "LosePanelGold"));
     }
 
     [Fact]

@@ -217,14 +217,18 @@ public class MatchTests : World
         Assert.Null(Object("LevelFormationPanel"));
         Do("click PlayCustom", "click SlotA1", "click SlotA2", "click SlotB1", "click SceneWoods");
         Fight("StartCustomBattle");
-        Do("click RematchCustom", "wait 0.2");
-        Assert.NotNull(Object("CustomMatchPanel"));
-        Assert.Equal("Woods", GameDatabase.Match.Scene);
-        Assert.Equal(-1, GameDatabase.Match.Level);
-        Assert.Same(Units[0].Icon, Icon("SlotB1"));
-        Assert.Equal("20", Text("TeamACost"));
-        Fight("StartCustomBattle");
-        Assert.Equal("Woods", Active);
+        foreach (string rematch in new[] { "RematchCustom", "RematchLevel" }) // a level rematch after a custom match: the custom grid
+        {
+            Do("click " + rematch, "wait 0.2");
+            Assert.NotNull(Object("CustomMatchPanel"));
+            Assert.Equal("Woods", GameDatabase.Match.Scene);
+            Assert.Equal("Woods", Text("CustomScene"));
+            Assert.Equal(-1, GameDatabase.Match.Level);
+            Assert.Same(Units[0].Icon, Icon("SlotB1"));
+            Assert.Equal("20", Text("TeamACost"));
+            Fight("StartCustomBattle");
+            Assert.Equal("Woods", Active);
+        }
         Do("click OpenScene", "wait 0.2");
         Assert.Equal("MainMenu", Active);
         Assert.NotNull(Object("HomePanel"));

@@ -164,6 +164,10 @@ public class MenuTests : World
         Do("slide Music 1", "slide Sfx 0");
         Assert.Equal(0f, Mixer("Music"));
         Assert.Equal(-50f, Mixer("SFX"));
+        Start(); // the saved volumes on the next start
+        Do("click OpenSettings");
+        Assert.Equal((0f, "100"), (Mixer("Music"), Text("MusicValue")));
+        Assert.Equal((-50f, "0"), (Mixer("SFX"), Text("SfxValue")));
     }
 
     [Fact]

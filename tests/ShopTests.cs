@@ -44,6 +44,9 @@ public class ShopTests : World
         Assert.Contains("Gold\tInt32\t100", Saved);
         Assert.Contains("Units\tBoolean[]\tTrue,True,True,True,False,True", Saved);
         Assert.DoesNotContain("Dragon", Listed("UpgradeShopList"));
+        Data.Gold = 5000; // owned: neither the card nor its stat help leads to the rent panel
+        Do("click EpicCard:Dragon", "pointer click StatHelp:Dragon");
+        Assert.Null(Object("RentPanel"));
     }
 
     [Fact]

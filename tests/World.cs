@@ -36,12 +36,13 @@ public abstract class World : IDisposable
         return Output.ToString();
     }
 
-    // Runs the commands and returns what the game logged meanwhile.
+    // Runs the commands and returns what the game logged meanwhile, errors included.
     protected string Log(params string[] commands)
     {
-        TextWriter console = Console.Out, log = new StringWriter();
+        TextWriter console = Console.Out, errors = Console.Error, log = new StringWriter();
         Console.SetOut(log);
-        try { Do(commands); } finally { Console.SetOut(console); }
+        Console.SetError(log);
+        try { Do(commands); } finally { Console.SetOut(console); Console.SetError(errors); }
         return log.ToString();
     }
 
