@@ -60,7 +60,7 @@ public static class Assets
             Level(1, LevelData.sceneNames.Island, flags[2], 200, 70, s, s, s, r, a, r, null, null, null),
             Level(2, LevelData.sceneNames.Snow, flags[3], 400, 110, v, c, v, a, r, a, null, null, null) };
 
-        Set(Database, "_flagPrefab", FlagPrefab(), "_levels", levels, "_unlockedAtStart", 3, "_units", units,
+        Build.Wire(Database, "_flagPrefab", FlagPrefab(), "_levels", levels, "_unlockedAtStart", 3, "_units", units,
             "_healthLevels", Upgrades(10, 20, 30, 100, 250, 500), "_attackLevels", Upgrades(10, 20, 30, 150, 300, 600),
             "_speedLevels", Upgrades(5, 10, 20, 100, 200, 400),
             "_specials", new[] {
@@ -85,7 +85,7 @@ public static class Assets
         mixer.SetFloat("SFX", 0);
         string flag = Environment.GetEnvironmentVariable("DEBUG_MENU");
         bool debugMenu = flag == "1" || Array.IndexOf(Environment.GetCommandLineArgs(), "--debug-menu") >= 0;
-        Set(Setup, "_allyTag", "Ally", "_enemyTag", "Enemy", "_allyTargetLayer", (LayerMask)(1 << 9),
+        Build.Wire(Setup, "_allyTag", "Ally", "_enemyTag", "Enemy", "_allyTargetLayer", (LayerMask)(1 << 9),
             "_enemyTargetLayer", (LayerMask)(1 << 8), "_allyUnitLayer", Layer(8), "_enemyUnitLayer", Layer(9),
             "_allyDamageLayer", Layer(10), "_enemyDamageLayer", Layer(12), "_pickableLayer", (LayerMask)((1 << 8) | (1 << 9)),
             "_rentCostPercent", 25.0, "_rentBattles", 3, "_pooling", true, "_lookTargetFrequency", 0.5f, "_frameRate", 30,
@@ -95,11 +95,6 @@ public static class Assets
         DebugMenu = DebugMenuPrefab();
         Joystick = Build.Go("Joystick").transform;
         Resources.Register("Joystick", Joystick.gameObject);
-    }
-
-    static void Set(object target, params object[] pairs)
-    {
-        for (int i = 0; i < pairs.Length; i += 2) Build.Set(target, (string)pairs[i], pairs[i + 1]);
     }
 
     static Transform Child(string name, Transform parent, Vector3 position)
@@ -118,7 +113,7 @@ public static class Assets
     {
         Projectile shot = Build.Go(name).AddComponent<Projectile>();
         shot.speed = speed;
-        Set(shot, "_collisionType", type, "_collisionRadius", thickness, "_radius", radius, "_force", force);
+        Build.Wire(shot, "_collisionType", type, "_collisionRadius", thickness, "_radius", radius, "_force", force);
         Resources.Register("Projectiles/" + name, shot.gameObject);
         return shot;
     }
@@ -132,7 +127,7 @@ public static class Assets
         Character character = unit.AddComponent<Character>();
         character.damage = damage;
         character.lives = lives;
-        Set(character, "_size", 0.5f, "_mass", 1f, "_bodyCenterOffset", new Vector3(0, 1, 0), "_lifeSteal", lifeSteal,
+        Build.Wire(character, "_size", 0.5f, "_mass", 1f, "_bodyCenterOffset", new Vector3(0, 1, 0), "_lifeSteal", lifeSteal,
             "_fpsCameraPosition", Child("FpsCamera", t, new Vector3(0, 1.7f, 0.3f)),
             "_thirdPersonPosition", Child("ThirdPerson", t, new Vector3(0, 4, -6)), "_flagHolder", Child("FlagHolder", t, new Vector3(0, 3, -0.3f)));
         NavMeshAgent agent = unit.AddComponent<NavMeshAgent>();
@@ -154,15 +149,15 @@ public static class Assets
         bow.projectileLifeTime = 3;
         Transform[] extra = new Transform[extraSpawners];
         for (int i = 0; i < extraSpawners; i++) extra[i] = Child("Spawner" + (i + 2), t, new Vector3(0.6f * (i + 1), 1.5f, 0.8f));
-        Set(bow, "_extraSpawners", extra);
-        if (projectile) Set(bow, "_projectile", projectile, "_spawner", Child("Spawner", t, new Vector3(0, 1.5f, 0.8f)));
+        Build.Wire(bow, "_extraSpawners", extra);
+        if (projectile) Build.Wire(bow, "_projectile", projectile, "_spawner", Child("Spawner", t, new Vector3(0, 1.5f, 0.8f)));
 
         string path = "Units/" + name;
         Resources.Register(path, unit);
 
         GridSlot slot = ScriptableObject.CreateInstance<GridSlot>();
         slot.name = name;
-        Set(slot, "_name", name, "_icon", Build.Sprite(name), "_cost", cost, "_gold", gold, "_upgrade", upgrade,
+        Build.Wire(slot, "_name", name, "_icon", Build.Sprite(name), "_cost", cost, "_gold", gold, "_upgrade", upgrade,
             "_description", "A " + category + " " + name.ToLower() + ".", "_category", category, "_unitPath", path,
             "_lifeSteal", lifeSteal, "_IAP", new Shop.IAPData());
         slot.fullPath = "Assets/Resources/" + path + ".prefab";
@@ -181,7 +176,7 @@ public static class Assets
     static Shop.IAPData Iap(string name, string id)
     {
         Shop.IAPData data = new Shop.IAPData();
-        Set(data, "_name", name, "_id", id, "_appleId", "com.example.battle." + id, "_googleId", "com.example.battle." + id);
+        Build.Wire(data, "_name", name, "_id", id, "_appleId", "com.example.battle." + id, "_googleId", "com.example.battle." + id);
         return data;
     }
 
@@ -197,28 +192,28 @@ public static class Assets
         level.Flag = flag;
         level.GridFormation = formation;
         level.AchievementId = "achievement_level_" + (index + 1);
-        Set(level, "_expReward", 10 * (index + 1), "_goldReward", gold, "_playerCostLimit", costLimit);
+        Build.Wire(level, "_expReward", 10 * (index + 1), "_goldReward", gold, "_playerCostLimit", costLimit);
         return level;
     }
 
     static GameDatabase.UpgradeGroup Upgrades(int level1, int level2, int level3, int gold1, int gold2, int gold3)
     {
         GameDatabase.UpgradeGroup group = new GameDatabase.UpgradeGroup();
-        Set(group, "_level1", level1, "_level2", level2, "_level3", level3, "_gold1", gold1, "_gold2", gold2, "_gold3", gold3);
+        Build.Wire(group, "_level1", level1, "_level2", level2, "_level3", level3, "_gold1", gold1, "_gold2", gold2, "_gold3", gold3);
         return group;
     }
 
     static GameDatabase.SpecialItem Special(string name, string description, Special prefab, int gold)
     {
         GameDatabase.SpecialItem item = new GameDatabase.SpecialItem();
-        Set(item, "_name", name, "_description", description, "_icon", prefab.Icon, "_special", prefab, "_gold", gold);
+        Build.Wire(item, "_name", name, "_description", description, "_icon", prefab.Icon, "_special", prefab, "_gold", gold);
         return item;
     }
 
     static Special SpecialPrefab(string name, Vector3 offset)
     {
         Special special = Build.Go(name).AddComponent<Special>();
-        Set(special, "_icon", Build.Sprite(name), "_spawnOffset", offset);
+        Build.Wire(special, "_icon", Build.Sprite(name), "_spawnOffset", offset);
         Resources.Register("Specials/" + name, special.gameObject);
         return special;
     }
@@ -227,7 +222,7 @@ public static class Assets
     {
         Special special = SpecialPrefab("Barrage", new Vector3(0, 0, -16));
         Transform t = special.transform;
-        Set(special.gameObject.AddComponent<Shooter>(), "_projectile", shell, "_rate", 0.5f, "_targetsLayer", (LayerMask)(1 << 9),
+        Build.Wire(special.gameObject.AddComponent<Shooter>(), "_projectile", shell, "_rate", 0.5f, "_targetsLayer", (LayerMask)(1 << 9),
             "_damage", 6f, "_projectileLifeTime", 2f, "_knockbackForce", 3f,
             "_points", new[] { Child("Point1", t, new Vector3(-4, 1, 0)), Child("Point2", t, new Vector3(0, 1, 0)), Child("Point3", t, new Vector3(4, 1, 0)) });
         return special;
@@ -236,7 +231,7 @@ public static class Assets
     static Special Healing()
     {
         Special special = SpecialPrefab("Healing", new Vector3(0, 0, -4));
-        Set(special.gameObject.AddComponent<HealArea>(), "_amount", 5f, "_rate", 1f);
+        Build.Wire(special.gameObject.AddComponent<HealArea>(), "_amount", 5f, "_rate", 1f);
         BoxCollider area = special.gameObject.AddComponent<BoxCollider>();
         area.isTrigger = true;
         area.size = new Vector3(30, 6, 20);
@@ -256,7 +251,7 @@ public static class Assets
     static GameDatabase.IAPProduct Gold(string name, string id, int gold)
     {
         GameDatabase.IAPProduct product = new GameDatabase.IAPProduct();
-        Set(product, "_name", name, "_id", id, "_appleId", "com.example.battle." + id, "_googleId", "com.example.battle." + id,
+        Build.Wire(product, "_name", name, "_id", id, "_appleId", "com.example.battle." + id, "_googleId", "com.example.battle." + id,
             "_gold", gold, "_icon", Build.Sprite(name));
         return product;
     }
@@ -264,7 +259,7 @@ public static class Assets
     static StatsDisplayer.StatType Stat(string name, string description)
     {
         StatsDisplayer.StatType stat = new StatsDisplayer.StatType();
-        Set(stat, "_name", name, "_description", description, "_icon", Build.Sprite(name));
+        Build.Wire(stat, "_name", name, "_description", description, "_icon", Build.Sprite(name));
         return stat;
     }
 
@@ -274,7 +269,7 @@ public static class Assets
         DebugMenu menu = root.AddComponent<DebugMenu>();
         RectTransform box = (RectTransform)Build.UI("Container", root.transform).transform;
         box.anchoredPosition = new Vector2(-400, 0);
-        Set(menu, "_container", box, "_maxLeft", -400f, "_maxRight", 0f, "_autoOpenDelta", 5f, "_autoOpenSpeed", 10f,
+        Build.Wire(menu, "_container", box, "_maxLeft", -400f, "_maxRight", 0f, "_autoOpenDelta", 5f, "_autoOpenSpeed", 10f,
             "_minOpenSpeed", 200f, "_setup", Setup,
             "_unitControlling", Build.Toggle("UnitControl", box, menu.UnitControl),
             "_areaMode", Build.Toggle("AreaMode", box, menu.AraMode),

@@ -222,9 +222,9 @@ public static class MenuScene
         TutorialButton tap = Build.UI("TutorialButton", Build.UI("TutorialHighlight", tutorial.transform).transform).AddComponent<TutorialButton>();
         Mask("TutorialMask1", tutorial.transform, flagsClose, tap, Mask("TutorialMask2", tutorial.transform, levels[0], tap, null, false), true);
 
-        Wire(save, "_gameSetup", Assets.Setup, "_musicSlider", music, "_musicText", musicText, "_sfxSlider", sfx,
+        Build.Wire(save, "_gameSetup", Assets.Setup, "_musicSlider", music, "_musicText", musicText, "_sfxSlider", sfx,
             "_sfxText", sfxText, "_sfxTest", sfxPlayer);
-        Wire(menu, "_levelsModePanel", home, "_customMatchPanel", custom, "_levelFormationPanel", formation,
+        Build.Wire(menu, "_levelsModePanel", home, "_customMatchPanel", custom, "_levelFormationPanel", formation,
             "_currentFlag", currentFlag, "_flagTemplate", flagButton, "_rentPanel", rent,
             "_unlockedLevelIcon", Build.Sprite("LevelBeaten"), "_nextLevelIcon", Build.Sprite("LevelNext"),
             "_lockedLevelIcon", Build.Sprite("LevelLocked"), "_levelButtons", levels, "_enemyNames", typed,
@@ -232,7 +232,7 @@ public static class MenuScene
             "_UISound", Build.Clip("UI"), "_unitSlotSound", Build.Clip("UnitSlot"), "_purchaseSound", Build.Clip("Purchase"),
             "_showOnFirstTime", new[] { tutorial }, "_database", Assets.Database, "_setup", Assets.Setup,
             "_debugMenu", Assets.DebugMenu, "_statInfoPopup", info);
-        Wire(grid, "_playerFormation", player,
+        Build.Wire(grid, "_playerFormation", player,
             "_enemyFormation", enemy, "_emptySlot", empty,
             "_animator", playerGrid.AddComponent<Animator>(), "_gridIcons", slots, "_unitButtonTemplate", unit,
             "_specialButtonTemplate", equip, "_costSlider", cost, "_costText", costText,
@@ -240,11 +240,6 @@ public static class MenuScene
             "_gridIconsA", slotsA, "_gridIconsB", slotsB, "_customUnitButtonTemplate", customUnit,
             "_teamACostSlider", teamA, "_teamACostText", teamAText, "_teamBCostSlider", teamB, "_teamBCostText", teamBText,
             "_customSceneText", sceneText, "_gridWarning", Build.UI("GridWarning", r).AddComponent<Animator>());
-    }
-
-    static void Wire(object target, params object[] pairs)
-    {
-        for (int i = 0; i < pairs.Length; i += 2) Build.Set(target, (string)pairs[i], pairs[i + 1]);
     }
 
     static UIPanel Panel(string name, Transform parent, bool home = false)
@@ -332,7 +327,7 @@ public static class MenuScene
     {
         Transform t = Build.UI("UpgradeCard", list).transform;
         UpgradeShopButton upgrade = t.gameObject.AddComponent<UpgradeShopButton>();
-        Wire(upgrade, "_icon", Build.Image("Icon", t), "_name", Build.Text("Name", t), "_upgradeLevelText", Build.Text("UpgradeLevel", t),
+        Build.Wire(upgrade, "_icon", Build.Image("Icon", t), "_name", Build.Text("Name", t), "_upgradeLevelText", Build.Text("UpgradeLevel", t),
             "_upgradeAmountText", Build.Text("UpgradeAmount", t), "_upgradePriceText", Build.Text("UpgradePrice", t),
             "_upgradeStars", new[] { Build.UI("Star1", t, false), Build.UI("Star2", t, false), Build.UI("Star3", t, false) },
             "_buyButton", Build.Button("BuyUpgrade", t, upgrade.Buy));
@@ -352,7 +347,7 @@ public static class MenuScene
     {
         Transform t = card.transform;
         StatsDisplayer stats = card.AddComponent<StatsDisplayer>();
-        Wire(stats, "_name", Build.Text("Name", t), "_icon", Build.Image("Icon", t), "_epicIcon", Build.Image("EpicIcon", t),
+        Build.Wire(stats, "_name", Build.Text("Name", t), "_icon", Build.Image("Icon", t), "_epicIcon", Build.Image("EpicIcon", t),
             "_colorableBackground", Build.Image("Background", t), "_epicColor", new Color(1, 0.6f, 0),
             "_holdToActivate", Build.UI("HoldOverlay", t).AddComponent<CanvasGroup>());
         foreach (string row in new[] { "Speed", "Damage", "Rate", "Health", "Range", "Accuracy", "Cost" })

@@ -530,7 +530,7 @@ public class Character : MonoBehaviour
     }
 
     //Pooling
-    private Transform Spawn(GameObject gameobject,Vector3 position,Quaternion rotation)
+    public Transform Spawn(GameObject gameobject,Vector3 position,Quaternion rotation)
     {
         SpawnPool pool;
         if(!PoolManager.Pools.TryGetValue(gameobject.name,out pool))

@@ -61,19 +61,9 @@ public class archer : MonoBehaviour
 		}
 		else
 		{
-			bullet=Manager.Instance.GetProjectile(Spawn(_projectile.gameObject,spawner.position,rotation));
+			bullet=Manager.Instance.GetProjectile(_character.Spawn(_projectile.gameObject,spawner.position,rotation));
 		}
 		bullet.Setup(_projectile.name);
 		bullet.Shoot(_targetsLayer,_character.damage,projectileLifeTime,knockBackForce,_character);
-	}
-
-	Transform Spawn(GameObject gameobject,Vector3 position,Quaternion rotation)
-	{
-		PathologicalGames.SpawnPool pool;
-		if(!PathologicalGames.PoolManager.Pools.TryGetValue(gameobject.name,out pool))
-		{
-			pool=PathologicalGames.PoolManager.Pools.Create(gameobject.name);
-		}
-		return pool.Spawn(gameobject.transform,position,rotation);
 	}
 }
