@@ -113,6 +113,8 @@ public class AdsButton : MonoBehaviour {
 			SaveManager.Instance.Data.LastAd = System.DateTime.Now;
 			SaveManager.Instance.Save();
 
+			Refresh();
+
 			AdsManager.instance.ShowRewardedVideo((bool success) => { 
 
 				if (success) {

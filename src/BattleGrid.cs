@@ -115,7 +115,7 @@ public class BattleGrid : MonoBehaviour {
 
 			unitcharacter.gameObject.layer = setup.AllyUnitLayer.LayerIndex;
 
-			DamageArea damage = GetComponentInChildren<DamageArea>();
+			DamageArea damage = unitcharacter.GetComponentInChildren<DamageArea>();
 			if (damage) {
 				damage.gameObject.layer = setup.AllyDamageLayer.LayerIndex;
 			}

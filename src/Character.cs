@@ -461,7 +461,7 @@ public class Character : MonoBehaviour
 
     private void SetupTeam()
     {
-        if(_team==teaming.Auto)
+        if(_team==teaming.Auto || !Manager.Instance)
         {
             return;
         }
@@ -563,6 +563,7 @@ public class Character : MonoBehaviour
             { 
                 //cloning particles
                 var pt = Spawn(_healParticles.gameObject,_transform.position, _transform.rotation);
+                PoolManager.Pools[_healParticles.name].Despawn(pt,1);
             }
         }
     }
@@ -609,11 +610,11 @@ public class Character : MonoBehaviour
                 _isKnockedBack=true;
                 if(_personalKnockbackAnimation)
                 {
-                    _animator.SetBool(_KnockBack_SHash,true);
+                    if(_animator) { _animator.SetBool(_KnockBack_SHash,true); }
                 }
                 else
                 {
-                    _animator.SetBool(_KnockBackHash,true);
+                    if(_animator) { _animator.SetBool(_KnockBackHash,true); }
                 }
             }
         }
@@ -650,7 +651,7 @@ public class Character : MonoBehaviour
         {
             unitMass=1;
         }
-        body.mass=1;
+        body.mass=unitMass;
         body.angularDrag=2;
         body.AddExplosionForce(explosion,origin,radius,1.2f,ForceMode.Impulse);
     }
@@ -782,11 +783,11 @@ public class Character : MonoBehaviour
         _transform.Rotate(Vector3.up*agent.angularSpeed*Time.deltaTime*ControlFreak2.CF2Input.GetAxis("Horizontal"));
         if(axisValueY>0.1f)
         {
-            _animator.SetFloat(_Speed_fHash,1);
+            if(_animator) { _animator.SetFloat(_Speed_fHash,1); }
         }
         else
         {
-            _animator.SetFloat(_Speed_fHash,0);
+            if(_animator) { _animator.SetFloat(_Speed_fHash,0); }
         }
         _shooting = ControlFreak2.CF2Input.GetButton("Fire1");
     }
@@ -899,7 +900,7 @@ public class Character : MonoBehaviour
     {
         if(Manager.Instance.GameSetup.OnlyTargetWhenKilled)
         {
-            if(_currentTarget &&  _currentTarget.Dead)
+            if(!_currentTarget || _currentTarget.Dead)
             {
                 _currentTargetUpdate=0;
                 _currentTarget=null;
@@ -1105,11 +1106,11 @@ public class Character : MonoBehaviour
                 _isKnockedBack=false;
                 if(_personalKnockbackAnimation)
                 {
-                    _animator.SetBool(_KnockBack_SHash,false);
+                    if(_animator) { _animator.SetBool(_KnockBack_SHash,false); }
                 }
                 else
                 {
-                    _animator.SetBool(_KnockBackHash,false);
+                    if(_animator) { _animator.SetBool(_KnockBackHash,false); }
                 }
             }
         }

@@ -35,13 +35,6 @@ public class DataDisplayer : MonoBehaviour {
 	}
 
 	private void Refresh() {
-		string niceband = "0";
-		int raw = SaveManager.Instance.GetData(SaveManager.DataSet.Gold);
-		
-		if (raw > 0) {
-			niceband = SaveManager.Instance.GetData(SaveManager.DataSet.Gold).ToString("#,###");
-		}
-
 		for (int i = 0; i < _elements.Length; i ++) {
 			Element element = _elements[i];
 			if (element == null) {
@@ -50,6 +43,13 @@ public class DataDisplayer : MonoBehaviour {
 
 			if (!element.Text) {
 				continue;
+			}
+
+			string niceband = "0";
+			int raw = SaveManager.Instance.GetData(element.Data);
+
+			if (raw > 0) {
+				niceband = SaveManager.Instance.GetData(element.Data).ToString("#,###");
 			}
 
 			element.Text.text = niceband;

@@ -169,7 +169,7 @@ public class DebugMenu : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDra
     }
     IEnumerator AutoOpen(float direction)
     {
-        while (_container.anchoredPosition.x != _maxLeft || _container.anchoredPosition.x != _maxRight)
+        while (_container.anchoredPosition.x != _maxLeft && _container.anchoredPosition.x != _maxRight)
         {
             Open(direction * Time.deltaTime);
             yield return null;

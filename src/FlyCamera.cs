@@ -101,7 +101,7 @@ public class FlyCamera : MonoBehaviour {
 	private void SmoothDamp() {
 		this.smoothDelta = Vector2.SmoothDamp (this.smoothDelta, new Vector2(this.mouseDelta.y, this.mouseDelta.x), ref this.deltaVelocity, this.Damping, float.PositiveInfinity, Time.deltaTime);
 		this.rotation += this.smoothDelta;
-		this.rotation.x += this.rotation.x < -360f ? 360 : this.rotation.x > 360f ? -360 : 0;
+		this.rotation.x += this.rotation.x < -180f ? 360 : this.rotation.x > 180f ? -360 : 0;
 		this.rotation.y += this.rotation.y < -360f ? 360 : this.rotation.y > 360f ? -360 : 0;
 
 		this.rotation.x = Mathf.Clamp (this.rotation.x, this.LimitVertical.x, this.LimitVertical.y);

@@ -32,7 +32,7 @@ public class Pager : MonoBehaviour
             _nextButton.SetActive(false);
             _closeButton.SetActive(true);
         }
-        else if(_currentPage <= 0)
+        if(_currentPage <= 0)
         {
             _previousButton.SetActive(false);
         }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Moves along its local forward axis and damages the first Character it meets, plus every
-/// Character within _radius when _radius is above zero. Pooled instances return to the pool named
+/// other Character within _radius when _radius is above zero. Pooled instances return to the pool named
 /// in Setup.
 /// </summary>
 public class Projectile : MonoBehaviour
@@ -164,7 +164,7 @@ public class Projectile : MonoBehaviour
 			{
 				Character hit=Manager.Instance.GetCharacter(colliders[i]);
 
-				if(hit)
+				if(hit && hit!=ch)
 				{
 					hit.Damage(_damage,_transform.position,_knockBack,_force,_radius,_owner);
 

@@ -64,7 +64,7 @@ public class Shop : MonoBehaviour, IStoreListener
         _instance = this;
         Advertisement.debugMode = true;
 
-        if (_storeController == null)
+        if (_storeController == null && MainMenu.Instance)
         {
             InitializePurchasing();
 
@@ -404,9 +404,9 @@ public class Shop : MonoBehaviour, IStoreListener
             if (!string.IsNullOrEmpty(productId) && string.Equals(args.purchasedProduct.definition.id, productId, System.StringComparison.Ordinal))
             {
                 Debug.Log(string.Format("ProcessPurchase: PASS. Product: '{0}'", args.purchasedProduct.definition.id));
-                if (onUnitBought != null)
+                if (_instance.onUnitBought != null)
                 {
-                    onUnitBought(grid);
+                    _instance.onUnitBought(grid);
                 }
                 if (MainMenu.Instance.RentPanel.Unit == grid)
                 {

@@ -31,6 +31,7 @@ public class ShopButton : MonoBehaviour, IPointerDownHandler
         _id = id;
         _unit = unit;
         _unlocked = unlocked;
+        Shop.Instance.onUnitBought -= Shop_onUnitBought;
         _icon.sprite = unit.Icon;
         _name.text = unit.Name;
         if (!_unlocked)

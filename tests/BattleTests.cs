@@ -38,9 +38,13 @@ public class BattleTests : World
     public void Job9_BattleSpawnsUpgradedArmyWithFlagFightsAndPays()
     {
         Data.Upgrades[0] = 2;
+        GameObject prefab = (GameObject)Resources.Load("Units/Archer");
+        Build.Set(prefab.GetComponent<archer>(), "_damageArea", Build.Go("Area", prefab.transform).AddComponent<DamageArea>());
         Army(1, "Archer", 1, 2, 3, 4, 5);
         Do("click StartBattle", "wait 3");
         Assert.Equal(5, M.Allies.Count);
+        Assert.All(M.Allies, a => Assert.Equal(10, a.GetComponent<archer>().DamageArea.gameObject.layer));
+        Assert.All(M.Enemies.Where(e => e.name == "Archer(Clone)"), e => Assert.Equal(12, e.GetComponent<archer>().DamageArea.gameObject.layer));
         Assert.All(M.Allies, a => { Assert.Equal("Archer(Clone)", a.name); Assert.Equal(6, a.damage); Assert.Equal("Ally", a.tag); });
         Assert.Equal(new[] { "Archer(Clone)", "Swordsman(Clone)" }, M.Enemies.Select(e => e.name).Distinct().OrderBy(n => n));
         Assert.Equal(4, M.Enemies.First(e => e.name == "Archer(Clone)").damage);
@@ -125,6 +129,14 @@ public class BattleTests : World
         Do("toggle Pause off");
         Assert.Equal(1, Time.timeScale);
         Assert.False(M.GameSet);
+
+        // A camera tilted upward keeps its pitch.
+        cam.localEulerAngles = new Vector3(-20, 0, 0);
+        FlyCamera fly = cam.GetComponent<FlyCamera>();
+        fly.enabled = false;
+        fly.enabled = true;
+        Do("wait 0.1");
+        Assert.Equal(340, cam.localEulerAngles.x, 1);
     }
 
     [Fact]
@@ -234,11 +246,18 @@ public class BattleTests : World
         Do("wait 0.6");
         Assert.Null(a[1].CurrentTarget);
         Assert.False(a[1].Shooting);
+
+        // Targeting only when a target is killed: a unit with no target keeps looking.
+        Build.Set(Assets.Setup, "_onlyTargetWhenKilled", true);
+        Build.Set(s[0], "_terrainType", Character.terrainType.Air);
+        Do("wait 0.6");
+        Assert.Same(s[0], a[1].CurrentTarget);
     }
 
     [Fact]
     public void Rules_KnockbackAboveMassAndLifeStealCappedAtMax()
     {
+        Build.Set(Assets.Setup, "_disableAnimators", true);
         Data.Units[4] = true;
         Do("click FlagsClose", "click Level1", "toggle CatCreatures on", "toggle Unit:Vampire on", "click Slot2");
         Battle();
@@ -251,6 +270,8 @@ public class BattleTests : World
         Do("wait 0.1");
         Assert.True(s[0].transform.position.z < p0.z);
         Assert.True(s[1].transform.position.z > p1.z);
+        Assert.DoesNotContain("Exception", Log("wait 0.2"));
+        Assert.False(s[1].KnockedBack);
         Character v = M.Allies[0];
         Assert.Equal("Vampire(Clone)", v.name);
         v.lives = 20;

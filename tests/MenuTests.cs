@@ -180,6 +180,14 @@ public class MenuTests : World
         Data.Gold = 950;
         Do("click Flag#3");
         Assert.Equal("950", Text("Gold"));
+
+        // An element shows its own data set.
+        object element = ((Array)typeof(DataDisplayer).GetField("_elements", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(Object("GoldDisplay").GetComponent<DataDisplayer>())).GetValue(0);
+        Build.Set(element, "_data", SaveManager.DataSet.Level);
+        Data.Level = 2;
+        Do("click Flag#2");
+        Assert.Equal("2", Text("Gold"));
     }
 
     [Fact]

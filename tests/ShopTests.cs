@@ -153,7 +153,10 @@ public class ShopTests : World
     {
         UnityEngine.Purchasing.UnityPurchasing.Paid = true;
         Shop(0);
-        Do("click GoldPack#2", "click NoAds", "click BuyEpic:Dragon", "click RentBuyIAP");
+        Do("click GoldPack#2", "click NoAds");
+        // The menu scene loads again, as after a battle: the store keeps answering the first shop.
+        UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
+        Assert.DoesNotContain("Exception", Log("wait 0.1", "click OpenShop", "click BuyEpic:Dragon", "click RentBuyIAP"));
         Assert.Equal(2500, Data.Gold);
         Assert.True(Data.NoAds);
         Assert.Null(Object("NoAds"));

@@ -108,7 +108,8 @@ namespace UnityEngine
         public static int StringToHash(string name) { int h = 0; foreach (char c in name) h = h * 31 + c; return h; }
 
         float Get(int id) { return _params != null && _params.TryGetValue(id, out float v) ? v : 0; }
-        void Set(int id, float v) { (_params ??= new Dictionary<int, float>())[id] = v; }
+        // As in the engine, a destroyed Animator refuses to be driven.
+        void Set(int id, float v) { if (destroyed) throw new MissingReferenceException("The object of type 'Animator' has been destroyed"); (_params ??= new Dictionary<int, float>())[id] = v; }
 
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
         public void SetTrigger(int id) { Set(id, 1); }
