@@ -49,7 +49,7 @@ public class DataDisplayer : MonoBehaviour {
 			int raw = SaveManager.Instance.GetData(element.Data);
 
 			if (raw > 0) {
-				niceband = SaveManager.Instance.GetData(element.Data).ToString("#,###");
+				niceband = raw.ToString("#,###");
 			}
 
 			element.Text.text = niceband;

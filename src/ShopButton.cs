@@ -92,7 +92,6 @@ public class ShopButton : MonoBehaviour, IPointerDownHandler
         SocialManager.Instance.UnlockUnit();
         Setup(_id, _unit, true);
         Shop.Instance.UnlockUpgradeUnit(_id);
-        Shop.Instance.onUnitBought -= Shop_onUnitBought;
 
 
     }
