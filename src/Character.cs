@@ -646,7 +646,7 @@ public class Character : MonoBehaviour
             _animator.enabled=false;
         }
         Rigidbody body = gameObject.AddComponent<Rigidbody>();
-        float unitMass = Mass*1;
+        float unitMass = Mass;
         if(unitMass<1)
         {
             unitMass=1;

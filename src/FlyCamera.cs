@@ -33,7 +33,7 @@ public class FlyCamera : MonoBehaviour {
 	protected void Awake() {
 		Instance = this;
 
-		JoystickPrefab = (Transform) Transform.Instantiate(JoystickPrefab);
+		JoystickPrefab = Instantiate(JoystickPrefab);
 		JoystickPrefab.gameObject.SetActive(false);
 	}
 

@@ -411,7 +411,7 @@ public class GridUI : MonoBehaviour
         }
         if (_costSlider)
         {
-            _costSlider.value = (float)total / (float)limit;
+            _costSlider.value = (float)total / limit;
         }
 
   

@@ -47,7 +47,7 @@ public class Shooter : MonoBehaviour {
 			Projectile bullet_go;
 			if(!Manager.Instance.GameSetup.Pooling)
 			{
-				bullet_go=Instantiate(_projectile,p.position,p.rotation) as Projectile;
+				bullet_go=Instantiate(_projectile,p.position,p.rotation);
 			}
 			else
 			{

@@ -83,8 +83,8 @@ public class SocialManager : MonoBehaviour
     {
         ReportAchievement(100, _achievementUnlockOneUnit);
         var unlocks = SaveManager.Instance.GetData(SaveManager.DataSet.Units) - _database.UnlockedAtStart;
-        ReportAchievement((float)unlocks / 10f * 100f, _achievementUnlock10Units);
-        ReportAchievement(((float)SaveManager.Instance.GetData(SaveManager.DataSet.Units) / (float)_totalUnits) * 100, _achievementUnlockAllUnits);
+        ReportAchievement(unlocks / 10f * 100f, _achievementUnlock10Units);
+        ReportAchievement(((float)SaveManager.Instance.GetData(SaveManager.DataSet.Units) / _totalUnits) * 100, _achievementUnlockAllUnits);
     }
 
     public void UpgradeUnit()

@@ -44,7 +44,7 @@ public class UpgradeShopButton : MonoBehaviour
             upgradeLevel = MainMenu.Instance.Database.AttackLevels.Level(level + 1);
             for (int i = 0; i < level + 1; i++)
             {
-                var amount = Mathf.CeilToInt(((float)MainMenu.Instance.Database.AttackLevels.Level(i) / 100f) * unit.damage);
+                var amount = Mathf.CeilToInt((MainMenu.Instance.Database.AttackLevels.Level(i) / 100f) * unit.damage);
                 upgradeTotal += amount;
             }
             upgradePriceLevel = MainMenu.Instance.Database.AttackLevels.Gold(level + 1);
@@ -56,7 +56,7 @@ public class UpgradeShopButton : MonoBehaviour
             upgradePriceLevel = MainMenu.Instance.Database.HealthLevels.Gold(level + 1);
             for (int i = 0; i < level + 1; i++)
             {
-                var amount = Mathf.CeilToInt(((float)MainMenu.Instance.Database.HealthLevels.Level(i) / 100f) * unit.lives);
+                var amount = Mathf.CeilToInt((MainMenu.Instance.Database.HealthLevels.Level(i) / 100f) * unit.lives);
                 upgradeTotal += amount;
             }
             stat = unit.lives;
@@ -67,14 +67,14 @@ public class UpgradeShopButton : MonoBehaviour
             upgradePriceLevel = MainMenu.Instance.Database.SpeedLevels.Gold(level + 1);
             for (int i = 0; i < level + 1; i++)
             {
-                var amount = Mathf.CeilToInt(((float)MainMenu.Instance.Database.SpeedLevels.Level(i) / 100f) * _slot.speed);
+                var amount = Mathf.CeilToInt((MainMenu.Instance.Database.SpeedLevels.Level(i) / 100f) * _slot.speed);
                 upgradeTotal += amount;
             }
             stat = _slot.speed;
         }
 
-        upgradeAmount = ((float)upgradeLevel / 100f) * stat;
-        _price = (int)(unit.Gold * ((float)upgradePriceLevel / 100f));
+        upgradeAmount = (upgradeLevel / 100f) * stat;
+        _price = (int)(unit.Gold * (upgradePriceLevel / 100f));
         _id = id;
         _icon.sprite = unit.Icon;
         _name.text = unit.Name;
