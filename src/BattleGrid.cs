@@ -205,8 +205,6 @@ public class BattleGrid : MonoBehaviour {
 	}
 
 	void OnDrawGizmos() {
-		Transform t = transform;
-
 		Gizmos.color = Color.blue;
 		for (int i = 0; i < SpawnPoints.Length; i ++) {
 			if (SpawnPoints[i]) {

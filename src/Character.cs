@@ -515,9 +515,8 @@ public class Character : MonoBehaviour
         }
         else if(upgrade==GridSlot.upgrade.Speed)
         {
-            NavMeshAgent agent = this.GetComponent<NavMeshAgent>();
             agent.speed+=amount;
-            _originalSpeed = this.agent.speed;
+            _originalSpeed = agent.speed;
         }
     }
 
@@ -557,7 +556,7 @@ public class Character : MonoBehaviour
             if(!Manager.Instance.GameSetup.Pooling)
             {
                 //cloning particles
-                var pt = Instantiate(_healParticles,_transform.position, _transform.rotation);
+                Instantiate(_healParticles,_transform.position, _transform.rotation);
             }
             else
             { 

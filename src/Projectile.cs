@@ -134,7 +134,6 @@ public class Projectile : MonoBehaviour
 			}
 			break;
 		case collisionType.Thick:
-			Ray ray2 = new Ray (_transform.position, _transform.forward);
 			RaycastHit hit2;
 
 			if (Physics.SphereCast (_transform.position, _collisionRadius, _transform.forward, out hit2, moveDistance + skinWidth, collisionMask, QueryTriggerInteraction.Collide)) {

@@ -20,7 +20,6 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour {
 	}
 	
 	public static T GetInstance() {
-		T singleton = Instance;
-		return singleton;
+		return Instance;
 	}
 }

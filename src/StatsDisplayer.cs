@@ -80,10 +80,9 @@ public class StatsDisplayer : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 		string accuracyText = "Accuracy: ";
 		string knockbackText = "Knockback: ";
 		
-		string areaDamageOrig = "Area Damage: ";
-		string areaDamage = areaDamageOrig;
+		string areaDamage = "Area Damage: ";
 		
-		// With names off, only the numbers are shown. Area damage still uses its own copy.
+		// With names off, only the numbers are shown.
 		if (!_displayStatName)
 		{
 			knockbackText = accuracyText =  rangeText = rateText = healthText= damageText = speedText = areaDamage = string.Empty;	
