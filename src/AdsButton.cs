@@ -54,8 +54,8 @@ public class AdsButton : MonoBehaviour {
 		bool ready = Advertisement.IsReady() || AdsManager.instance.IsReadyRewardedVideo();
 
 		DateTime now = DateTime.Now;
-		DateTime data = SaveManager.Instance.Data.LastAd;
-		TimeSpan span = now - data;
+		DateTime lastAd = SaveManager.Instance.Data.LastAd;
+		TimeSpan span = now - lastAd;
 
 		double spanTime = span.TotalSeconds;
 		print("Ad time passed: " + spanTime);

@@ -477,10 +477,10 @@ public class Character : MonoBehaviour
             {
                 damageArea.gameObject.layer = setup.AllyDamageLayer.LayerIndex;
             }
-            archer _archer = GetComponent<archer>();
-            if(_archer)
+            archer bow = GetComponent<archer>();
+            if(bow)
             {
-                _archer.TargetsLayer = setup.AllyTargetLayer;
+                bow.TargetsLayer = setup.AllyTargetLayer;
             }
         }
         else if(_team==teaming.Enemy)
@@ -494,10 +494,10 @@ public class Character : MonoBehaviour
             {
                 damageArea.gameObject.layer = setup.EnemyDamageLayer.LayerIndex;
             }
-            archer _archer = GetComponent<archer>();
-            if(_archer)
+            archer bow = GetComponent<archer>();
+            if(bow)
             {
-                _archer.TargetsLayer = setup.EnemyTargetLayer;
+                bow.TargetsLayer = setup.EnemyTargetLayer;
             }
         }
     }
@@ -1054,8 +1054,8 @@ public class Character : MonoBehaviour
         }
         _positionCached=false;
         //when it gets shot it will move backwards. 
-        float knockLeft = _knockBack.x;
-        float knockRight= _knockBack.z;
+        float knockX = _knockBack.x;
+        float knockZ= _knockBack.z;
 
         if(KnockedBack)
         {
@@ -1064,42 +1064,42 @@ public class Character : MonoBehaviour
             
             agent.Move(knockback*Time.deltaTime);
 
-            if(knockLeft>0)
+            if(knockX>0)
             {
-                knockLeft-=10*Time.deltaTime;
-                if(knockLeft<0)
+                knockX-=10*Time.deltaTime;
+                if(knockX<0)
                 {
-                    knockLeft=0;
+                    knockX=0;
                 }
             }
-            else if(knockLeft<0)
+            else if(knockX<0)
             {
-                knockLeft+=10*Time.deltaTime;
-                if(knockLeft>0)
+                knockX+=10*Time.deltaTime;
+                if(knockX>0)
                 {
-                    knockLeft=0;
+                    knockX=0;
                 }
             }
 
             
-            if(knockRight>0)
+            if(knockZ>0)
             {
-                knockRight-=10*Time.deltaTime;
-                if(knockRight<0)
+                knockZ-=10*Time.deltaTime;
+                if(knockZ<0)
                 {
-                    knockRight=0;
+                    knockZ=0;
                 }
             }
-            else if(knockRight<0)
+            else if(knockZ<0)
             {
-                knockRight+=10*Time.deltaTime;
-                if(knockRight>0)
+                knockZ+=10*Time.deltaTime;
+                if(knockZ>0)
                 {
-                    knockRight=0;
+                    knockZ=0;
                 }
             }
 
-            _knockBack = new Vector3(knockLeft, 0, knockRight);
+            _knockBack = new Vector3(knockX, 0, knockZ);
             if(_knockBack == Vector3.zero)
             {
                 _isKnockedBack=false;

@@ -45,14 +45,14 @@ public class DataDisplayer : MonoBehaviour {
 				continue;
 			}
 
-			string niceband = "0";
+			string niceText = "0";
 			int raw = SaveManager.Instance.GetData(element.Data);
 
 			if (raw > 0) {
-				niceband = raw.ToString("#,###");
+				niceText = raw.ToString("#,###");
 			}
 
-			element.Text.text = niceband;
+			element.Text.text = niceText;
 		}
 	}
 }

@@ -132,18 +132,18 @@ public class FieldArea : MonoBehaviour
     public void CacheLevels()
     {
         int loopLimit = 100;
-        int nb = 0;
+        int level = 0;
         List<AreaGroup> links = new List<AreaGroup>();
         while(loopLimit > 0)
         {
             loopLimit--;
-            nb++;
-            FieldArea[] adjacent = GetAdjacent(nb, true);
+            level++;
+            FieldArea[] adjacent = GetAdjacent(level, true);
             if (adjacent.Length > 0)
             {
-                AreaGroup temp = new AreaGroup();
-                temp.Links = adjacent;
-                links.Add(temp);
+                AreaGroup group = new AreaGroup();
+                group.Links = adjacent;
+                links.Add(group);
             }
         }
         _cachedLevels = links.ToArray();

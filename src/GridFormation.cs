@@ -75,8 +75,8 @@ public class GridFormation : MonoBehaviour
         int amount = 0;
         for (int i = 0; i < Slots.Length; i++)
         {
-            GridSlot SUnit = Slots[i];
-            if(SUnit && SUnit.UnitPath == unit.UnitPath)
+            GridSlot slotUnit = Slots[i];
+            if(slotUnit && slotUnit.UnitPath == unit.UnitPath)
             {
                 amount++;
             }

@@ -422,12 +422,12 @@ public class GridUI : MonoBehaviour
         }
         if (_teamACostSlider)
         {
-            float temp = total / totalBothTeams;
-            if (float.IsNaN(temp))
+            float share = total / totalBothTeams;
+            if (float.IsNaN(share))
             {
-                temp = 0;
+                share = 0;
             }
-            _teamACostSlider.value = temp;
+            _teamACostSlider.value = share;
         }
 
         int totalEnemy = EnemyFormation.TotalCost;
@@ -437,12 +437,12 @@ public class GridUI : MonoBehaviour
         }
         if (_teamBCostSlider)
         {
-            float temp = totalEnemy / totalBothTeams;
-            if (float.IsNaN(temp))
+            float share = totalEnemy / totalBothTeams;
+            if (float.IsNaN(share))
             {
-                temp = 0;
+                share = 0;
             }
-            _teamBCostSlider.value = temp;
+            _teamBCostSlider.value = share;
         }
     }
 
@@ -526,9 +526,9 @@ public class GridUI : MonoBehaviour
     {
         if(scene == "Random")
         {
-            var array = Enum.GetNames(typeof(LevelData.sceneNames));
-            int random = UnityEngine.Random.Range(0, array.Length);
-            scene = array[random];
+            var names = Enum.GetNames(typeof(LevelData.sceneNames));
+            int random = UnityEngine.Random.Range(0, names.Length);
+            scene = names[random];
         }
 
         _customScene = scene;

@@ -43,9 +43,9 @@ public class GridUIUnitButton : MonoBehaviour, IPointerDownHandler
         {
             for (int i = 0; i < (upgradeLevel + 1); i++)
             {
-                int temp = Mathf.CeilToInt(((MainMenu.Instance.Database.AttackLevels.Level(i)) / 100f) * _unit.damage);
+                int amount = Mathf.CeilToInt(((MainMenu.Instance.Database.AttackLevels.Level(i)) / 100f) * _unit.damage);
 
-                upgrade += temp;
+                upgrade += amount;
             }
             originalValue = _unit.damage;
         }
@@ -53,9 +53,9 @@ public class GridUIUnitButton : MonoBehaviour, IPointerDownHandler
         {
             for (int i = 0; i < (upgradeLevel + 1); i++)
             {
-                int temp = Mathf.CeilToInt(((MainMenu.Instance.Database.HealthLevels.Level(i)) / 100f) * _unit.lives);
+                int amount = Mathf.CeilToInt(((MainMenu.Instance.Database.HealthLevels.Level(i)) / 100f) * _unit.lives);
 
-                upgrade += temp;
+                upgrade += amount;
             }
             originalValue = _unit.lives;
         }
@@ -63,9 +63,9 @@ public class GridUIUnitButton : MonoBehaviour, IPointerDownHandler
         {
             for (int i=0; i<(upgradeLevel+1); i++)
             {
-                int temp = Mathf.CeilToInt(((MainMenu.Instance.Database.SpeedLevels.Level(i)) / 100f) * _unit.speed);
+                int amount = Mathf.CeilToInt(((MainMenu.Instance.Database.SpeedLevels.Level(i)) / 100f) * _unit.speed);
 
-                upgrade += temp;
+                upgrade += amount;
             }
             originalValue = _unit.speed;
         }

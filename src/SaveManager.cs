@@ -163,12 +163,12 @@ public class SaveManager : MonoBehaviour {
 		//LAST AD
 		if(ES2.Exists(_savePath+"?tag=LastAd"))
 		{
-			long temp = ES2.Load<long>(_savePath+"?tag=LastAd");
-			print ("Long date: "+temp);
+			long binary = ES2.Load<long>(_savePath+"?tag=LastAd");
+			print ("Long date: "+binary);
 
 			// The long written by ToBinary is turned back into a DateTime. A first run stores the
 			// default DateTime.
-			_data.LastAd = DateTime.FromBinary(temp);
+			_data.LastAd = DateTime.FromBinary(binary);
 			print ("Last ad: "+_data.LastAd);
 		}else
 		{
@@ -210,19 +210,19 @@ public class SaveManager : MonoBehaviour {
 		if(MainMenu.Instance.Database.Units.Length> _data.Units.Length)
 		{
 			print ("Updating database");
-			bool[] temparray=new bool[MainMenu.Instance.Database.Units.Length];
-			int[] temparray2=new int[MainMenu.Instance.Database.Units.Length];
+			bool[] units=new bool[MainMenu.Instance.Database.Units.Length];
+			int[] upgrades=new int[MainMenu.Instance.Database.Units.Length];
 			
 			for(int i=0;i<_data.Units.Length;i++)
 			{
-				temparray[i]=_data.Units[i];
+				units[i]=_data.Units[i];
 				// Assumes Upgrades is at least as long as Units.
-				temparray2[i]=_data.Upgrades[i];
+				upgrades[i]=_data.Upgrades[i];
 			}
 			
 			
-			_data.Units=temparray;
-			_data.Upgrades=temparray2;
+			_data.Units=units;
+			_data.Upgrades=upgrades;
 		}
 	}
 	
@@ -481,15 +481,15 @@ public class SaveManager : MonoBehaviour {
 			break;
 		case DataSet.Units:
 			// For Units, returns how many units are owned, not an array length.
-			int temp=0;
+			int owned=0;
 			for(int i=0;i<_data.Units.Length;i++)
 			{
 				if(_data.Units[i])
 				{
-					temp++;
+					owned++;
 				}
 			}
-			return temp;
+			return owned;
 		}
 		
 		return data;

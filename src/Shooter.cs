@@ -42,21 +42,21 @@ public class Shooter : MonoBehaviour {
 			_currentRate=_rate;
 
 			// The upper bound is exclusive. At least one point is required.
-			Transform p=_points[Random.Range(0,_points.Length)];
+			Transform point=_points[Random.Range(0,_points.Length)];
 
-			Projectile bullet_go;
+			Projectile bullet;
 			if(!Manager.Instance.GameSetup.Pooling)
 			{
-				bullet_go=Instantiate(_projectile,p.position,p.rotation);
+				bullet=Instantiate(_projectile,point.position,point.rotation);
 			}
 			else
 			{
-				bullet_go=Manager.Instance.GetProjectile(Spawn(_projectile.gameObject,p.position,p.rotation));
+				bullet=Manager.Instance.GetProjectile(Spawn(_projectile.gameObject,point.position,point.rotation));
 			}
-			bullet_go.Setup(_projectile.name);
+			bullet.Setup(_projectile.name);
 			
 
-			bullet_go.Shoot(_targetsLayer,_damage,_projectileLifeTime,_knockbackForce);
+			bullet.Shoot(_targetsLayer,_damage,_projectileLifeTime,_knockbackForce);
 		}
 	}
 

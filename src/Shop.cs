@@ -88,37 +88,37 @@ public class Shop : MonoBehaviour, IStoreListener
         {
             GenerateItems();
         }
-        var gridsList = MainMenu.Instance.Database.Units;
+        var units = MainMenu.Instance.Database.Units;
         _buyUnitTemplateParent = _buyUnitTemplate.transform.parent;
         _upgradeTemplateParent = _upgradeTemplate.transform.parent;
         _buyEpicUnitTemplateParent = _buyEpicUnitTemplate.transform.parent;
-        var data1 = SaveManager.Instance.Data.Units;
-        var data2 = SaveManager.Instance.Data.Upgrades;
+        var unlocked = SaveManager.Instance.Data.Units;
+        var upgrades = SaveManager.Instance.Data.Upgrades;
         var shopButtonList = new List<ShopButton>();
         var upgradeShopButtonList = new List<UpgradeShopButton>();
         var epicShopButtonList = new List<ShopButton>();
         for (int i = 0; i < MainMenu.Instance.Database.Units.Length; i++)
         {
-            var grid = gridsList[i];
-            if (!grid.Epic)
+            var unit = units[i];
+            if (!unit.Epic)
             {
                 var shopButton = Instantiate(_buyUnitTemplate, _buyUnitTemplateParent);
-                shopButton.Setup(i, grid, data1[i]);
+                shopButton.Setup(i, unit, unlocked[i]);
                 shopButton.transform.localScale = Vector3.one;
                 shopButtonList.Add(shopButton);
             }
             else
             {
                 var shopButton = Instantiate(_buyEpicUnitTemplate, _buyEpicUnitTemplateParent);
-                shopButton.Setup(i, grid, data1[i]);
+                shopButton.Setup(i, unit, unlocked[i]);
                 shopButton.transform.localScale = Vector3.one;
                 epicShopButtonList.Add(shopButton);
             }
 
-            if (data1[i] && grid.Upgrade != GridSlot.upgrade.None)
+            if (unlocked[i] && unit.Upgrade != GridSlot.upgrade.None)
             {
                 var upgradeShopButton = Instantiate(_upgradeTemplate, _upgradeTemplateParent);
-                upgradeShopButton.Setup(i, grid, data2[i]);
+                upgradeShopButton.Setup(i, unit, upgrades[i]);
                 upgradeShopButton.transform.localScale = Vector3.one;
                 upgradeShopButtonList.Add(upgradeShopButton);
             }
@@ -166,12 +166,12 @@ public class Shop : MonoBehaviour, IStoreListener
             epicShopButtonList[i].transform.SetAsLastSibling();
         }
 
-        var data = SaveManager.Instance.Data.Specials;
+        var specials = SaveManager.Instance.Data.Specials;
         var parent = _specialTemplate.transform.parent;
         for (var i = 0; i < MainMenu.Instance.Database.Specials.Length; i++)
         {
             var item = Instantiate(_specialTemplate, parent);
-            item.Setup(MainMenu.Instance.Database.Specials[i], !data[i], i);
+            item.Setup(MainMenu.Instance.Database.Specials[i], !specials[i], i);
             item.transform.localScale = Vector3.one;
         }
 
@@ -187,13 +187,13 @@ public class Shop : MonoBehaviour, IStoreListener
         {
             return;
         }
-        var gridsList = MainMenu.Instance.Database.Units;
-        var grid = gridsList[id];
-        if (grid.Upgrade != GridSlot.upgrade.None)
+        var units = MainMenu.Instance.Database.Units;
+        var unit = units[id];
+        if (unit.Upgrade != GridSlot.upgrade.None)
         {
             var upgradeShopButton = Instantiate(_upgradeTemplate, _upgradeTemplateParent);
             upgradeShopButton.gameObject.SetActive(true);
-            upgradeShopButton.Setup(id, grid, 0);
+            upgradeShopButton.Setup(id, unit, 0);
             upgradeShopButton.transform.localScale = Vector3.one;
         }
     }
@@ -234,14 +234,14 @@ public class Shop : MonoBehaviour, IStoreListener
 
         for (int i = 0; i < MainMenu.Instance.Database.Units.Length; i++)
         {
-            var grid = MainMenu.Instance.Database.Units[i];
-            var productId = grid.IAP.Id;
+            var unit = MainMenu.Instance.Database.Units[i];
+            var productId = unit.IAP.Id;
             if (!string.IsNullOrEmpty(productId))
             {
-                builder.AddProduct(grid.IAP.Id, UnityEngine.Purchasing.ProductType.NonConsumable, new IDs
+                builder.AddProduct(unit.IAP.Id, UnityEngine.Purchasing.ProductType.NonConsumable, new IDs
                 {
-                    {grid.IAP.AppleId, AppleAppStore.Name},
-                    {grid.IAP.GoogleId, GooglePlay.Name }
+                    {unit.IAP.AppleId, AppleAppStore.Name},
+                    {unit.IAP.GoogleId, GooglePlay.Name }
                 });
             }
         }
@@ -399,16 +399,16 @@ public class Shop : MonoBehaviour, IStoreListener
 
         for (int i = 0; i < MainMenu.Instance.Database.Units.Length; i++)
         {
-            var grid = MainMenu.Instance.Database.Units[i];
-            var productId = grid.IAP.Id;
+            var unit = MainMenu.Instance.Database.Units[i];
+            var productId = unit.IAP.Id;
             if (!string.IsNullOrEmpty(productId) && string.Equals(args.purchasedProduct.definition.id, productId, System.StringComparison.Ordinal))
             {
                 Debug.Log(string.Format("ProcessPurchase: PASS. Product: '{0}'", args.purchasedProduct.definition.id));
                 if (_instance.onUnitBought != null)
                 {
-                    _instance.onUnitBought(grid);
+                    _instance.onUnitBought(unit);
                 }
-                if (MainMenu.Instance.RentPanel.Unit == grid)
+                if (MainMenu.Instance.RentPanel.Unit == unit)
                 {
                     MainMenu.Instance.RentPanel.IAPComplete();
                 }
