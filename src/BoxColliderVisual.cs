@@ -6,11 +6,11 @@ public class BoxColliderVisual : MonoBehaviour {
 	private BoxCollider collider;
 	
 	protected void OnDrawGizmos() {
-		if (this.collider == null) {
-			this.collider = base.GetComponent<BoxCollider>();
+		if (collider == null) {
+			collider = GetComponent<BoxCollider>();
 		}
 
 		Gizmos.color = (Color.cyan / 2f);
-		Gizmos.DrawCube(this.collider.bounds.center, this.collider.bounds.size);
+		Gizmos.DrawCube(collider.bounds.center, collider.bounds.size);
 	}
 }

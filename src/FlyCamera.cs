@@ -42,8 +42,8 @@ public class FlyCamera : MonoBehaviour {
 		smoothDelta = Vector2.zero;
 		deltaVelocity = Vector2.zero;
 
-		this.rotation.x = base.transform.localEulerAngles.x;
-		this.rotation.y = base.transform.localEulerAngles.y;
+		rotation.x = transform.localEulerAngles.x;
+		rotation.y = transform.localEulerAngles.y;
 
 		JoystickPrefab.gameObject.SetActive(true);
 	}
@@ -55,8 +55,8 @@ public class FlyCamera : MonoBehaviour {
     }
 
     protected void Start() {
-		this.rotation.x = base.transform.localEulerAngles.x;
-		this.rotation.y = base.transform.localEulerAngles.y;
+		rotation.x = transform.localEulerAngles.x;
+		rotation.y = transform.localEulerAngles.y;
     }
 
 	public void DisableControls() {
@@ -86,30 +86,30 @@ public class FlyCamera : MonoBehaviour {
 	}
 
 	private void GetInput() {
-		this.mouseDelta = Vector2.zero;
+		mouseDelta = Vector2.zero;
 
 		if (!canControl) {
 			return;
 		}
 
-		this.mouseDelta = new Vector2 (ControlFreak2.CF2Input.GetAxis ("Mouse X"), ControlFreak2.CF2Input.GetAxis ("Mouse Y"));
+		mouseDelta = new Vector2 (ControlFreak2.CF2Input.GetAxis ("Mouse X"), ControlFreak2.CF2Input.GetAxis ("Mouse Y"));
 
-		this.mouseDelta.x *= this.SensitivityHorizontal;
-		this.mouseDelta.y *= -this.SensitivityVertical;
+		mouseDelta.x *= SensitivityHorizontal;
+		mouseDelta.y *= -SensitivityVertical;
 	}
 
 	private void SmoothDamp() {
-		this.smoothDelta = Vector2.SmoothDamp (this.smoothDelta, new Vector2(this.mouseDelta.y, this.mouseDelta.x), ref this.deltaVelocity, this.Damping, float.PositiveInfinity, Time.deltaTime);
-		this.rotation += this.smoothDelta;
-		this.rotation.x += this.rotation.x < -180f ? 360 : this.rotation.x > 180f ? -360 : 0;
-		this.rotation.y += this.rotation.y < -360f ? 360 : this.rotation.y > 360f ? -360 : 0;
+		smoothDelta = Vector2.SmoothDamp (smoothDelta, new Vector2(mouseDelta.y, mouseDelta.x), ref deltaVelocity, Damping, float.PositiveInfinity, Time.deltaTime);
+		rotation += smoothDelta;
+		rotation.x += rotation.x < -180f ? 360 : rotation.x > 180f ? -360 : 0;
+		rotation.y += rotation.y < -360f ? 360 : rotation.y > 360f ? -360 : 0;
 
-		this.rotation.x = Mathf.Clamp (this.rotation.x, this.LimitVertical.x, this.LimitVertical.y);
-		this.rotation.y = Mathf.Clamp (this.rotation.y, this.LimitHorizontal.x, this.LimitHorizontal.y);
+		rotation.x = Mathf.Clamp (rotation.x, LimitVertical.x, LimitVertical.y);
+		rotation.y = Mathf.Clamp (rotation.y, LimitHorizontal.x, LimitHorizontal.y);
 	}
 
 	private void Apply() {
-		base.transform.localEulerAngles = this.rotation;
+		transform.localEulerAngles = rotation;
 	}
 
 	public void CanControl(bool value) {
@@ -117,7 +117,7 @@ public class FlyCamera : MonoBehaviour {
 	}
 
 	protected void OnCollisionStay(Collision c) {
-		Vector3 pushDir = c.contacts[0].point - base.transform.position;
+		Vector3 pushDir = c.contacts[0].point - transform.position;
 		pushDir = -pushDir.normalized;
 		velocity = pushDir * PushForce;
 	}

@@ -28,7 +28,7 @@ public class TutorialButton : MonoBehaviour {
 		}
 
 		if (Current != null) {
-			parentTransform.position = this.Current.Element.position;
+			parentTransform.position = Current.Element.position;
 			parentTransform.sizeDelta = new Vector2(Current.Element.rect.width, Current.Element.rect.height);
 
 			if (Input.GetMouseButtonUp(0)) {
