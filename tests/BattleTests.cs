@@ -35,7 +35,7 @@ public class BattleTests : World
     }
 
     [Fact]
-    public void Job9_BattleSpawnsUpgradedArmyWithFlagFightsAndPays()
+    public void BattleSpawnsUpgradedArmyWithFlagFightsAndPays()
     {
         Data.Upgrades[0] = 2;
         GameObject prefab = (GameObject)Resources.Load("Units/Archer");
@@ -67,7 +67,7 @@ public class BattleTests : World
     }
 
     [Fact]
-    public void Job11_CameraModesPickCarryAndControlAUnit()
+    public void CameraModesPickCarryAndControlAUnit()
     {
         DebugMenuOn();
         Army(1, "Archer", 1, 2, 3, 4, 5);
@@ -140,7 +140,7 @@ public class BattleTests : World
     }
 
     [Fact]
-    public void Job9_WithoutPoolingArrowsAndShellsFlyHitAndAreDestroyed()
+    public void WithoutPoolingArrowsAndShellsFlyHitAndAreDestroyed()
     {
         Build.Set(Assets.Setup, "_pooling", false);
         Data.Specials[0] = true;
@@ -164,7 +164,7 @@ public class BattleTests : World
     }
 
     [Fact]
-    public void Job12_EquippedSpecialSpawnsAtItsOffsetShootsEnemiesAndShakesCamera()
+    public void EquippedSpecialSpawnsAtItsOffsetShootsEnemiesAndShakesCamera()
     {
         Data.Specials[0] = Data.Specials[1] = true;
         Army(1, "Swordsman", 8);
@@ -185,7 +185,7 @@ public class BattleTests : World
     }
 
     [Fact]
-    public void Job22_DebugMenuSetsTheValuesBattlesReadAndDragsOpen()
+    public void DebugMenuSetsTheValuesBattlesReadAndDragsOpen()
     {
         Assert.Null(DebugMenu.Instance);
         DebugMenuOn();

@@ -16,7 +16,7 @@ public class MenuTests : World
     static int History() { return ((System.Collections.IList)typeof(MainMenu).GetField("_panelHistory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(MainMenu.Instance)).Count; }
 
     [Fact]
-    public void Job1_FirstStartWritesDefaultsAndNextStartReadsEveryTag()
+    public void FirstStartWritesDefaultsAndNextStartReadsEveryTag()
     {
         Assert.Equal(0, Data.Gold);
         Assert.Equal(new[] { true, true, true, false, false, false }, Data.Units);
@@ -60,7 +60,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job2_PanelButtonsOpenGoBackAndHomeWithHistory()
+    public void PanelButtonsOpenGoBackAndHomeWithHistory()
     {
         Do("click FlagsClose", "click Level1");
         Assert.Null(Object("HomePanel"));
@@ -85,7 +85,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job3_FlagButtonSetsCurrentFlagAndSavesIt()
+    public void FlagButtonSetsCurrentFlagAndSavesIt()
     {
         Do("click Flag#4");
         Assert.Equal("Flag Yellow", Shown("CurrentFlag").name);
@@ -94,7 +94,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job4_LevelPressLoadsEnemiesTypesNamesAndSetsNameAndLimit()
+    public void LevelPressLoadsEnemiesTypesNamesAndSetsNameAndLimit()
     {
         Do("click FlagsClose", "click Level1");
         GridFormation enemy = GridUI.Instance.EnemyFormation;
@@ -138,7 +138,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job18_SettingsSlidersSetMixerTextsSaveAndPlayTestEffect()
+    public void SettingsSlidersSetMixerTextsSaveAndPlayTestEffect()
     {
         AudioSource test = Any("SfxTest").GetComponent<AudioSource>();
         test.clip = null;
@@ -171,7 +171,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job21_GoldDisplayShowsGoldOnEverySave()
+    public void GoldDisplayShowsGoldOnEverySave()
     {
         Assert.Equal("0", Text("Gold"));
         Data.Gold = 1234567;
@@ -191,7 +191,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job25_SmallBehaviours()
+    public void SmallBehaviours()
     {
         ScrollRect map = Object("LevelMap").GetComponent<ScrollRect>();
         Assert.Equal(Vector2.one * 0.5f, map.normalizedPosition);
@@ -243,7 +243,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job25_FlagFollowsItsBearerWithTheChosenImage()
+    public void FlagFollowsItsBearerWithTheChosenImage()
     {
         Sprite chosen = MainMenu.Instance.Database.Flags[2];
         chosen.texture.SetPixels(Enumerable.Repeat(Color.green, 48).ToArray());

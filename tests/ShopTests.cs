@@ -20,7 +20,7 @@ public class ShopTests : World
     void Shop(int gold) { Data.Gold = gold; Do("click FlagsClose", "click OpenShop"); }
 
     [Fact]
-    public void Job13_ShopListsUnitsByGoldThenCost_BuysWithGold_RentPanelBuysTheEpic()
+    public void ShopListsUnitsByGoldThenCost_BuysWithGold_RentPanelBuysTheEpic()
     {
         Shop(2600);
         Assert.Equal(new[] { "Swordsman", "Archer", "Rifleman", "Vampire", "Cannon" }, Listed("UnitShopList"));
@@ -79,7 +79,7 @@ public class ShopTests : World
     }
 
     [Fact]
-    public void Job14_UpgradeCardShowsLevelBonusPriceAndStars_BuyRaisesTheSavedUpgradeUpToLevelThree()
+    public void UpgradeCardShowsLevelBonusPriceAndStars_BuyRaisesTheSavedUpgradeUpToLevelThree()
     {
         Shop(1100);
         Transform card = Card("UpgradeCard", "Archer");
@@ -117,7 +117,7 @@ public class ShopTests : World
     }
 
     [Fact]
-    public void Job15_BuySpecialSpendsGoldAndUnlocksIt()
+    public void BuySpecialSpendsGoldAndUnlocksIt()
     {
         Shop(600);
         Do("click BuySpecial:Barrage");
@@ -131,7 +131,7 @@ public class ShopTests : World
     }
 
     [Fact]
-    public void Job16_StoreListsGoldPacksWithBonusAndNoAds_UnpaidPurchasesChangeNothing()
+    public void StoreListsGoldPacksWithBonusAndNoAds_UnpaidPurchasesChangeNothing()
     {
         Shop(0);
         Assert.Equal(new[] { "1,000 $0.99", "2,500 2% BONUS $0.99", "6,000 6% BONUS $0.99", "15,000 12% BONUS $0.99" },
@@ -168,7 +168,7 @@ public class ShopTests : World
     }
 
     [Fact]
-    public void Job17_RewardedAdsPayWhenFinished_AdsButtonThenWaitsOutItsTimeLimit()
+    public void RewardedAdsPayWhenFinished_AdsButtonThenWaitsOutItsTimeLimit()
     {
         Shop(0);
         Assert.Equal("+250", Text("AdsReward"));
@@ -198,7 +198,7 @@ public class ShopTests : World
     }
 
     [Fact]
-    public void Job17_InterstitialCountSkipsNoAdsUnlessAlwaysShowAds()
+    public void InterstitialCountSkipsNoAdsUnlessAlwaysShowAds()
     {
         Data.NoAds = true;
         Do("click FlagsClose", "click Level1", "click Slot1", "click Slot2", "click Slot3");
@@ -212,7 +212,7 @@ public class ShopTests : World
     }
 
     [Fact]
-    public void Job19_AchievementsButtonPrintsTheProgressThatUnlocksAndUpgradesReport()
+    public void AchievementsButtonPrintsTheProgressThatUnlocksAndUpgradesReport()
     {
         Data.Gold = 600;
         Assert.True(Social.localUser.authenticated); // logged in at start
@@ -222,7 +222,7 @@ public class ShopTests : World
     }
 
     [Fact]
-    public void Job20_StatsCardShowsEpicColourAndOnlyNonZeroRows_HoldOverlayAndStatHelp()
+    public void StatsCardShowsEpicColourAndOnlyNonZeroRows_HoldOverlayAndStatHelp()
     {
         Shop(0);
         Transform archer = Card("UnitCard", "Archer"), cannon = Card("UnitCard", "Cannon"), vampire = Card("UnitCard", "Vampire"), dragon = Card("EpicCard", "Dragon");
@@ -257,7 +257,7 @@ public class ShopTests : World
     }
 
     [Fact]
-    public void Job23_TutorialStepsOnATapInsideTheHighlight_HelpPagerPages()
+    public void TutorialStepsOnATapInsideTheHighlight_HelpPagerPages()
     {
         Do("mouse 500 500", "wait 0.2");
         Assert.NotNull(Object("TutorialMask1"));
@@ -281,7 +281,7 @@ public class ShopTests : World
     }
 
     [Fact]
-    public void Job24_MenuSoundsTypedTextRestingSfxAndBattleAudio()
+    public void MenuSoundsTypedTextRestingSfxAndBattleAudio()
     {
         Object("SfxTest").GetComponent<AudioSource>().clip = null; // played by the first run's SetSfx
         Do("click FlagsClose", "click OpenSettings", "slide Sfx 0.5");
