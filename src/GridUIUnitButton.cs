@@ -38,7 +38,6 @@ public class GridUIUnitButton : MonoBehaviour, IPointerDownHandler
         
         //Extra calculations for damage preview
         int upgrade = 0;
-        float originalValue = 0f;
         if (_unit.Upgrade == GridSlot.upgrade.Attack)
         {
             for (int i = 0; i < (upgradeLevel + 1); i++)
@@ -47,7 +46,6 @@ public class GridUIUnitButton : MonoBehaviour, IPointerDownHandler
 
                 upgrade += amount;
             }
-            originalValue = _unit.damage;
         }
         else if (_unit.Upgrade == GridSlot.upgrade.Health)
         {
@@ -57,7 +55,6 @@ public class GridUIUnitButton : MonoBehaviour, IPointerDownHandler
 
                 upgrade += amount;
             }
-            originalValue = _unit.lives;
         }
         else if (_unit.Upgrade == GridSlot.upgrade.Speed)
         {
@@ -67,7 +64,6 @@ public class GridUIUnitButton : MonoBehaviour, IPointerDownHandler
 
                 upgrade += amount;
             }
-            originalValue = _unit.speed;
         }
         
         _stats.Setup(_unit, 0f, upgrade);
